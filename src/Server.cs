@@ -1,0 +1,55 @@
+using UnityEngine;
+using System.IO;
+using System.Collections;
+
+public class Server : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+		// Overwrites the mission file on every start, then uploads it, so the upload always
+		// carries this one line.
+		StreamWriter writer = new StreamWriter ("C:\\Users\\Player\\Documents\\Game\\Missions\\server.txt");
+		writer.WriteLine ("Red Team");
+		writer.Close ();
+		StartCoroutine (Upload ());
+	}
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+	IEnumerator Upload()
+	{
+		print ("hello");
+		WWW file = new WWW ("C:\\Users\\Player\\Documents\\Game\\Missions\\server.txt");
+		yield return  file;
+		if (file != null) {
+			print ("Good");
+		} 
+		else 
+		{
+			print ("NULL");
+		}
+		// Reads the whole file into memory; it is posted as a multipart field named "file".
+		FileStream stream = File.OpenRead ("C:\\Users\\Player\\Documents\\Game\\Missions\\server.txt");
+		byte[] fileByte = new byte[stream.Length];
+		stream.Read (fileByte, 0, fileByte.Length);
+		stream.Close ();
+
+		WWWForm post = new WWWForm();
+		post.AddBinaryData ("file", fileByte, "server.txt", "text/plain");
+
+		WWW upload = new WWW ("http://missions.example/UploadManager.php", post);
+		yield return upload;
+
+		// A null error means the POST succeeded.
+		if (upload.error != null)
+		{
+			print (upload.error);
+		} 
+		else 
+		{
+			print ("Finished Uploading Screenshot");
+		}
+	}
+}
