@@ -152,7 +152,26 @@ public class PlayModeButtonManager : MonoBehaviour {
 
 	public void ActivateMenu()   
 	{
+		// The toggles show the saved choices, read as ToggleMusic and ToggleTooltips write them.
+		int music = PlayerPrefs.GetInt("PlayMusic"); 
+		if (music == 0)
+		{
+			musicToggle.image.sprite = onButton;
+		}
+		else if (music == 1)  //False
+		{
+			musicToggle.image.sprite = offButton;
+		}
 
+		int tips = PlayerPrefs.GetInt("DisplayTips"); 
+		if (tips == 0)
+		{
+			tooltipsToggle.image.sprite = onButton;
+		}
+		else if (tips == 1)  //False
+		{
+			tooltipsToggle.image.sprite = offButton;
+		}
 	}
 
 	

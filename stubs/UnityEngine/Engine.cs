@@ -19,6 +19,7 @@ namespace UnityEngine
         internal static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly Dictionary<int, Action> sceneBuilders = new Dictionary<int, Action>();
         internal static int? pendingScene;
+        private static List<MonoBehaviour> loading;
         private static float fixedTime;
         private static int frame;
 
@@ -49,7 +50,11 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroys.Clear();
             Physics.contacts.Clear();
             Scene = index;
+            loading = new List<MonoBehaviour>();
             sceneBuilders[index]();
+            var loaded = loading;
+            loading = null;
+            foreach (var b in loaded) if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnEnable");
         }
 
         /// <summary>Runs one frame of dt seconds of game time.</summary>
@@ -87,7 +92,8 @@ namespace UnityEngine
         internal static void Awaken(MonoBehaviour b)
         {
             behaviours.Add(b);
-            if (b.gameObject.activeInHierarchy) Call(b, "OnEnable");
+            if (loading != null) loading.Add(b);
+            else if (b.gameObject.activeInHierarchy) Call(b, "OnEnable");
         }
 
         private static bool Ready(Coroutine co)
@@ -191,7 +197,7 @@ namespace UnityEngine
             var stubs = typeof(Engine).Assembly;
             for (var t = from.GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || t.Assembly == stubs) && !f.IsNotSerialized && !f.IsInitOnly)
+                    if ((f.IsPublic || t.Assembly == stubs) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly)
                         f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
