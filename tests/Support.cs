@@ -1,10 +1,14 @@
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
+using Xunit;
 
 /// <summary>Each test starts from an empty engine: no objects, input, preferences or time.</summary>
 public abstract class EngineTest
 {
     protected EngineTest()
     {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
         GameModeLoader.mission = 0; GameModeLoader.wave = 0; GameModeLoader.loadTemp = false;
         GameModeLoader.rifleManWeapon = GameModeLoader.sniperWeapon = GameModeLoader.musketoonWeapon = 0;
@@ -16,4 +20,40 @@ public abstract class EngineTest
     {
         for (int i = 0; i < (int)System.Math.Round(seconds * 60); i++) Engine.Step(1 / 60f);
     }
+}
+
+/// <summary>Tests that start from the host's scene builders and give the host's commands as a player types them.</summary>
+public abstract class HostTest : EngineTest
+{
+    protected static void Load(int scene)
+    {
+        Scenes.Register();
+        Engine.LoadScene(scene);
+    }
+
+    /// <summary>Runs host commands; none of them may report an error.</summary>
+    protected static void Do(params string[] lines)
+    {
+        foreach (var line in lines) Assert.Equal("", Host.Execute(line));
+    }
+
+    /// <summary>The mouse command that points at a spot of the field, as the player sees it through the main camera.</summary>
+    protected static string MouseAt(float x, float z, float y = 0)
+    {
+        var camera = Camera.main.transform;
+        Vector3 local = Quaternion.Inverse(camera.rotation) * (new Vector3(x, y, z) - camera.position);
+        float t = (float)System.Math.Tan(System.Math.PI / 6), aspect = (float)Screen.width / Screen.height;
+        float px = (local.x / local.z / (t * aspect) + 1) / 2 * Screen.width, py = (local.y / local.z / t + 1) / 2 * Screen.height;
+        return System.FormattableString.Invariant($"mouse {px} {py}");
+    }
+
+    /// <summary>Picks the piece's button, points at the spot and clicks, as a player places a piece.</summary>
+    protected static void Place(int index, float x, float z)
+    {
+        Do("send GameManager placeUnitButton " + index, MouseAt(x, z), "wait 0.05", "click", "wait 0.05", "send GameManager placeUnitButton " + index, "wait 0.05");
+    }
+
+    protected static GameObject[] Pieces(string prefab) => Engine.SceneObjects.Where(g => g.name == prefab + "(Clone)").ToArray();
+    protected static GameObject Named(string name) => Engine.SceneObjects.First(g => g.name == name);
+    protected static bool Shown(string name) => Named(name).activeInHierarchy;
 }
