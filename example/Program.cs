@@ -34,8 +34,12 @@ public static class Host
             switch (words[0])
             {
                 case "send" when words.Length >= 3:
-                    Find(words[1]).SendMessage(words[2], words.Length > 3 ? Parse(string.Join(" ", words.Skip(3))) : null);
-                    return "";
+                    object arg = words.Length > 3 ? Parse(string.Join(" ", words.Skip(3))) : null;
+                    var method = words[2].Split('.');
+                    if (method.Length == 1) { Find(words[1]).SendMessage(words[2], arg); return ""; }
+                    // Script.Method: a button wired to one script's method, where several scripts of the object have it.
+                    var script = Find(words[1]).GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == method[0]);
+                    return script != null && Engine.Call(script, method[1], arg) ? "" : "no method " + words[2] + " on " + words[1] + "\n";
                 case "set" when words.Length == 3:
                     var target = Find(words[1]);
                     if (target.GetComponent<Slider>() is Slider slider) slider.value = float.Parse(words[2]);

@@ -114,7 +114,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a method by name (any access, 0 or 1 parameter); false when the behaviour has none.</summary>
-        internal static bool Call(MonoBehaviour b, string name, object arg = null)
+        public static bool Call(MonoBehaviour b, string name, object arg = null)
         {
             var type = b.GetType();
             if (!methods.TryGetValue((type, name), out var method))
