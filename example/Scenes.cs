@@ -54,11 +54,11 @@ public static class Scenes
         return t;
     }
 
-    /// <summary>Fills the public fields of a script whose names are listed, in order, with the given values.</summary>
+    /// <summary>Fills the public fields of a script with the given values; a field the script lacks is passed over.</summary>
     private static void Fill(object script, params (string field, object value)[] values)
     {
         foreach (var (field, value) in values)
-            script.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).SetValue(script, value);
+            script.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance)?.SetValue(script, value);
     }
 
     private static Sprite[] Sprites(params string[] names) => names.Select(n => new Sprite(n)).ToArray();
@@ -106,13 +106,17 @@ public static class Scenes
 
     // ---------------------------------------------------------------- scene 1: the battle
 
-    private static readonly string[] StateNames = { "Idle", "Walk", "Aim", "Shoot" };
+    /// <summary>The soldiers' animator controller: AnimParameter 0 Idle, 1 Walk, 2 Aim, 3 Shoot.</summary>
+    private static readonly RuntimeAnimatorController SoldierAnimator = new RuntimeAnimatorController { name = "Soldier" };
+    static Scenes()
+    {
+        string[] states = { "Idle", "Walk", "Aim", "Shoot" };
+        for (int i = 0; i < states.Length; i++) SoldierAnimator.states[i] = states[i];
+    }
 
     private static void BuildBattle()
     {
         Panels.Clear();
-        var soldierAnimator = new RuntimeAnimatorController { name = "Soldier" };
-        for (int i = 0; i < StateNames.Length; i++) soldierAnimator.states[i] = StateNames[i];
 
         var manager = Make("GameManager");
         var buttons = manager.AddComponent<Buttons>();
@@ -149,11 +153,11 @@ public static class Scenes
         foreach (var (team, side) in new[] { ("Red", 0), ("Blue", 1) })
         {
             var ball = CannonBall(team);
-            Fill(buttons, ("rifleman" + team, Soldier<Rifleman>("RifleMan" + team, side, soldierAnimator)),
-                ("sniper" + team, Soldier<Sniper>("Sniper" + team, side, soldierAnimator)),
-                ("musketoon" + team, Soldier<Musketoon>("Musketoon" + team, side, soldierAnimator)),
-                ("medic" + team, Soldier<Medic>("Medic" + team, side, soldierAnimator)),
-                ("cannon" + team, Cannon("Cannon" + team, side, ball)),
+            Fill(buttons, ("rifleman" + team, Soldier<Rifleman>("RifleMan" + team, side)),
+                ("sniper" + team, Soldier<Sniper>("Sniper" + team, side)),
+                ("musketoon" + team, Soldier<Musketoon>("Musketoon" + team, side)),
+                ("medic" + team, Soldier<Medic>("Medic" + team, side)),
+                ("cannon" + team, Cannon<Cannon>("Cannon" + team, side, ball)),
                 ("longBlock" + team, Block("LongBlock" + team, side, 6.4f)),
                 ("halfBlock" + team, Block("HalfBlock" + team, side, 3.2f)),
                 ("quarterBlock" + team, Block("QuarterBlock" + team, side, 1.6f)));
@@ -240,7 +244,7 @@ public static class Scenes
     }
 
     /// <summary>A soldier: body 2.4 high around a pivot 1.2 above the ground, armature, one bone, weapon slot and effects.</summary>
-    public static GameObject Soldier<T>(string name, int side, RuntimeAnimatorController controller) where T : MonoBehaviour
+    public static GameObject Soldier<T>(string name, int side) where T : MonoBehaviour
     {
         var root = Prefab(Make(name));
         (root.tag, root.layer) = Team(side);
@@ -250,7 +254,7 @@ public static class Scenes
         var health = root.AddComponent<Health>();
         health.healEffect = Part<ParticleSystem>(root, "HealEffect");
         var armature = Make("Armature", root.transform, new Vector3(0, -1.2f, 0));
-        armature.AddComponent<Animator>().runtimeAnimatorController = controller;
+        armature.AddComponent<Animator>().runtimeAnimatorController = SoldierAnimator;
         var bone = Make("Spine", armature.transform, new Vector3(0, 1.2f, 0));
         bone.layer = 13;
         Body(bone, 200, 5);
@@ -268,7 +272,7 @@ public static class Scenes
     }
 
     /// <summary>A cannon: body with its pivot 0.925 above the ground, barrel, and wheels LCol and RCol on hinges.</summary>
-    public static GameObject Cannon(string name, int side, GameObject cannonBall)
+    public static GameObject Cannon<T>(string name, int side, GameObject cannonBall) where T : MonoBehaviour
     {
         var root = Prefab(Make(name));
         (root.tag, root.layer) = Team(side);
@@ -285,14 +289,14 @@ public static class Scenes
             return wheel;
         }).ToArray();
         var barrel = Make("Barrel", root.transform, new Vector3(0, 0.3f, 0.3f));
-        var cannon = root.AddComponent<Cannon>();
-        Fill(cannon, ("barrel", barrel), ("gunTip", Make("GunTip", barrel.transform, new Vector3(0, 0, 1))),
+        var cannon = root.AddComponent<T>();
+        Fill(cannon, ("barrel", barrel), ("cannonBore", barrel), ("gunTip", Make("GunTip", barrel.transform, new Vector3(0, 0, 1))),
             ("gunSmoke", Part<ParticleSystem>(root, "GunSmoke")), ("cannonShotSound", new AudioClip("CannonShot")),
             ("cannonBall", cannonBall), ("LeftWheel", wheels[0]), ("RightWheel", wheels[1]));
         return root;
     }
 
-    private static GameObject CannonBall(string team)
+    public static GameObject CannonBall(string team)
     {
         var ball = Prefab(Make("CannonBall" + team));
         ball.tag = team + "Team";

@@ -155,7 +155,7 @@ public partial class RiflemanBak : MonoBehaviour {
 	}
 
 	void FixedUpdate() {
-		if (isMoving && !defenceStance) {
+		if (isAlive && isMoving && !defenceStance) {
 			move ();
 		}
 	}

@@ -127,9 +127,9 @@ namespace UnityEngine
             }
             if (method == null) return false;
             var ps = method.GetParameters();
-            object[] args = ps.Length == 0 ? null : new[] { ConvertArg(arg, ps[0].ParameterType) };
-            try { method.Invoke(b, args); }
+            try { method.Invoke(b, ps.Length == 0 ? null : new[] { ConvertArg(arg, ps[0].ParameterType) }); }
             catch (TargetInvocationException e) { Console.Error.WriteLine(e.InnerException); }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException) { Console.Error.WriteLine(name + ": " + e.Message); }
             return true;
         }
 
