@@ -155,7 +155,7 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         private const int DefaultLayers = ~(1 << 2);
-        internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        internal static readonly List<(Collider, Collider)> contacts = new List<(Collider, Collider)>();
 
         private static IEnumerable<Collider> Solid(int mask) =>
             Engine.objects.Where(g => g.InScene && g.activeInHierarchy && (mask & (1 << g.layer)) != 0)
@@ -211,7 +211,7 @@ namespace UnityEngine
             var live = Engine.objects.Where(g => g.InScene && g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>())
                 .Where(c => c.enabled).Select(c => (c, body: c.attachedRigidbody, box: c.WorldBox())).ToArray();
             var bounds = live.Select(e => new Vector3(e.box.Extent(Vector3.right), e.box.Extent(Vector3.up), e.box.Extent(Vector3.forward))).ToArray();
-            var now = new HashSet<(Collider, Collider)>();
+            var now = new List<(Collider, Collider)>();
             for (int i = 0; i < live.Length; i++)
                 for (int j = i + 1; j < live.Length; j++)
                 {
@@ -221,6 +221,7 @@ namespace UnityEngine
                     if (Math.Abs(d.x) >= e.x || Math.Abs(d.y) >= e.y || Math.Abs(d.z) >= e.z) continue;
                     if (a.box.Overlaps(b.box, 1e-3f)) now.Add((a.c, b.c));
                 }
+            var before = new HashSet<(Collider, Collider)>(contacts);
             foreach (var (a, b) in now)
             {
                 if (a.isTrigger || b.isTrigger)
@@ -228,19 +229,20 @@ namespace UnityEngine
                     a.gameObject.SendMessage("OnTriggerStay", b, SendMessageOptions.DontRequireReceiver);
                     b.gameObject.SendMessage("OnTriggerStay", a, SendMessageOptions.DontRequireReceiver);
                 }
-                else if (!contacts.Contains((a, b)))
+                else if (!before.Contains((a, b)))
                 {
                     Vector3 rel = (a.attachedRigidbody?.velocity ?? Vector3.zero) - (b.attachedRigidbody?.velocity ?? Vector3.zero);
                     Hit(a, b, rel); Hit(b, a, -rel);
                 }
             }
-            foreach (var (a, b) in contacts.Where(p => !now.Contains(p) && (p.Item1.isTrigger || p.Item2.isTrigger)).ToArray())
+            var still = new HashSet<(Collider, Collider)>(now);
+            foreach (var (a, b) in contacts.Where(p => !still.Contains(p) && (p.Item1.isTrigger || p.Item2.isTrigger)).ToArray())
             {
                 if (a.Live) a.gameObject.SendMessage("OnTriggerExit", b, SendMessageOptions.DontRequireReceiver);
                 if (b.Live) b.gameObject.SendMessage("OnTriggerExit", a, SendMessageOptions.DontRequireReceiver);
             }
             contacts.Clear();
-            contacts.UnionWith(now);
+            contacts.AddRange(now);
         }
 
         private static void Hit(Collider self, Collider other, Vector3 rel)
