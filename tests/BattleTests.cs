@@ -49,7 +49,7 @@ public class BattleTests : HostTest
         Assert.Equal(new Vector3(-8, 1.2f, -20), defender.transform.position);
         RunUntil(() => Shown("RedWins"), 40);
         Assert.True(Shown("RedWins"));
-        Assert.InRange(Vector3.Distance(attacker.transform.position, Named("BlueTeamBase").transform.position), 0, 2);
+        Assert.InRange((attacker.transform.position - Named("BlueTeamBase").transform.position).magnitude, 0, 2);
     }
 
     [Fact]
@@ -99,7 +99,7 @@ public class BattleTests : HostTest
         Do("wait 5");
         Assert.Equal(100f, HealthOf(rifleman));
         Assert.Equal(50f, HealthOf(medic));
-        Assert.InRange(Vector3.Distance(medic.transform.position, rifleman.transform.position), 3, 10);
+        Assert.InRange((medic.transform.position - rifleman.transform.position).magnitude, 3, 10);
         Assert.True(medic.transform.position.z > -10);
     }
 
@@ -203,7 +203,7 @@ public class BattleTests : HostTest
         Assert.True(HealthOf(Pieces("QuarterBlockBlue")[0]) < 300);
         Assert.Equal(Pieces("QuarterBlockBlue")[0], rifleman.GetComponent<Rifleman>().targetEnemy);
         Assert.Equal(rifleman, medic.GetComponent<Medic>().targetAlly);
-        Assert.InRange(Vector3.Distance(medic.transform.position, rifleman.transform.position), 0, 8);
+        Assert.InRange((medic.transform.position - rifleman.transform.position).magnitude, 0, 8);
     }
 
     [Fact]

@@ -99,7 +99,7 @@ public class MenuTests : HostTest
         Place(0, 0, -10);
         var rifleman = Pieces("RifleManRed").Single().GetComponent<Rifleman>();
         Assert.Equal(1, rifleman.weaponIndex);
-        Assert.Equal("RifleManRifle1(Clone)", rifleman.weaponLocation.transform.GetChild(0).name);
+        Assert.NotNull(rifleman.weaponLocation.transform.Find("RifleManRifle1(Clone)"));
     }
 
     [Fact]

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FixedStep = 0.02f;
+        private const float FixedStep = 0.02f;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();

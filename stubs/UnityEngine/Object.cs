@@ -47,7 +47,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -169,7 +168,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public class ExecuteInEditMode : Attribute { }
 
-    public static class Debug
+    internal static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);

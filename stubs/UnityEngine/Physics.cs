@@ -91,8 +91,6 @@ namespace UnityEngine
     public class Collision
     {
         public Vector3 relativeVelocity;
-        public Collider collider;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public struct RaycastHit
@@ -232,7 +230,7 @@ namespace UnityEngine
                 else if (!before.Contains((a, b)))
                 {
                     Vector3 rel = (a.attachedRigidbody?.velocity ?? Vector3.zero) - (b.attachedRigidbody?.velocity ?? Vector3.zero);
-                    Hit(a, b, rel); Hit(b, a, -rel);
+                    Hit(a, rel); Hit(b, -rel);
                 }
             }
             var still = new HashSet<(Collider, Collider)>(now);
@@ -245,10 +243,10 @@ namespace UnityEngine
             contacts.AddRange(now);
         }
 
-        private static void Hit(Collider self, Collider other, Vector3 rel)
+        private static void Hit(Collider self, Vector3 rel)
         {
             var target = self.attachedRigidbody?.gameObject ?? self.gameObject;
-            if (!target.destroyed) target.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = rel, collider = other }, SendMessageOptions.DontRequireReceiver);
+            if (!target.destroyed) target.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = rel }, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

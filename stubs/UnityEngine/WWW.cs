@@ -12,8 +12,7 @@ namespace UnityEngine
         private static readonly HttpClient client = new HttpClient();
         private readonly Task task;
         public string error { get; private set; }
-        public byte[] bytes { get; private set; }
-        public bool isDone => task.IsCompleted;
+        internal bool isDone => task.IsCompleted;
 
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form) { task = Task.Run(() => Fetch(url, form)); }
@@ -24,11 +23,10 @@ namespace UnityEngine
             {
                 if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || uri.IsFile)
                 {
-                    bytes = File.ReadAllBytes(url);
+                    File.ReadAllBytes(url);
                     return;
                 }
                 using var response = form == null ? await client.GetAsync(uri) : await client.PostAsync(uri, form.content);
-                bytes = await response.Content.ReadAsByteArrayAsync();
                 if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (Exception e) { error = e.Message; }
