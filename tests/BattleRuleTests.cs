@@ -6,13 +6,6 @@ using Xunit;
 /// <summary>The rules the battle jobs rest on: damage by target, defence range, reload, weapons, outcome boxes, progress and sub-waves.</summary>
 public class BattleRuleTests : HostTest
 {
-    private static void Start(int mission)
-    {
-        Load(0);
-        Do(mission == 0 ? "send MainMenu FreeBuildMode 1" : "send MainMenu LoadMission " + mission, "wait 0.1");
-    }
-
-    private static float HealthOf(GameObject piece) => piece.GetComponent<Health>().health;
 
     [Fact]
     public void ADefenderHitsFromItsDetectionRangeOncePerReloadTimesTheTargetsMultiplier()

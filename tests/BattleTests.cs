@@ -6,15 +6,8 @@ using Xunit;
 /// <summary>Jobs 14 to 21, 29 and 37: the battle played out by the units' own scripts from Play battle to the result.</summary>
 public class BattleTests : HostTest
 {
-    private static void Start(int mission)
-    {
-        Load(0);
-        Do(mission == 0 ? "send MainMenu FreeBuildMode 1" : "send MainMenu LoadMission " + mission, "wait 0.1");
-    }
-
     private static void Blue() => Do("send GameManager changeSide", "wait 0.02");
     private static void Play() => Do("send GameManager PlayBattle", "wait 0.02");
-    private static float HealthOf(GameObject piece) => piece.GetComponent<Health>().health;
 
     /// <summary>Runs the battle in half seconds until the condition holds or the time is up.</summary>
     private static void RunUntil(System.Func<bool> done, float seconds)
@@ -79,7 +72,7 @@ public class BattleTests : HostTest
         Assert.Equal(0f, (100 - HealthOf(Pieces("MusketoonRed")[0])) % 8);
         Do("wait 0.1");
         var bone = Engine.SceneObjects.Single(g => g.name == "Spine" && g.transform.parent == null);
-        Assert.NotEqual(Vector3.zero, bone.transform.position - victim.transform.position - new Vector3(0, 0, 0));
+        Assert.NotEqual(victim.transform.position, bone.transform.position);
     }
 
     [Fact]

@@ -9,8 +9,7 @@ public class BuildTests : HostTest
 {
     public BuildTests()
     {
-        Load(0);
-        Do("send MainMenu FreeBuildMode 1", "wait 0.1");
+        Start(0);
     }
 
     private static Buttons Game => Named("GameManager").GetComponent<Buttons>();

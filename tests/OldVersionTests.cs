@@ -8,8 +8,7 @@ public class OldVersionTests : HostTest
 {
     public OldVersionTests()
     {
-        Load(0);
-        Do("send MainMenu FreeBuildMode 1", "wait 0.1");
+        Start(0);
     }
 
     /// <summary>A clone of the prefab set down on the field as placement leaves it: collider on, body free.</summary>

@@ -31,6 +31,15 @@ public abstract class HostTest : EngineTest
         Engine.LoadScene(scene);
     }
 
+    /// <summary>From the menu into the battle scene: free build for mission 0, else that mission.</summary>
+    protected static void Start(int mission)
+    {
+        Load(0);
+        Do(mission == 0 ? "send MainMenu FreeBuildMode 1" : "send MainMenu LoadMission " + mission, "wait 0.1");
+    }
+
+    protected static float HealthOf(GameObject piece) => piece.GetComponent<Health>().health;
+
     /// <summary>Runs host commands; none of them may report an error.</summary>
     protected static void Do(params string[] lines)
     {
