@@ -197,6 +197,21 @@ public class BattleTests : HostTest
         Assert.Equal(Pieces("QuarterBlockBlue")[0], rifleman.GetComponent<Rifleman>().targetEnemy);
         Assert.Equal(rifleman, medic.GetComponent<Medic>().targetAlly);
         Assert.InRange((medic.transform.position - rifleman.transform.position).magnitude, 0, 8);
+
+        Start(0);
+        Place(1, 0, -10);
+        Place(2, -6, -10);
+        Place(3, 6, -10);
+        Blue();
+        Place(101, 15, 25);
+        Play();
+        var block = Pieces("HalfBlockBlue")[0];
+        foreach (var unit in new[] { "CannonRed", "SniperRed", "MusketoonRed" }) Pieces(unit)[0].SendMessage("SetTarget", block);
+        Do("wait 5");
+        Assert.Equal(block, Pieces("CannonRed")[0].GetComponent<Cannon>().targetEnemy);
+        Assert.Equal(block, Pieces("SniperRed")[0].GetComponent<Sniper>().targetEnemy);
+        Assert.Equal(block, Pieces("MusketoonRed")[0].GetComponent<Musketoon>().targetEnemy);
+        Assert.True(HealthOf(block) < 300);
     }
 
     [Fact]
