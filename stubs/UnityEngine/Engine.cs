@@ -36,19 +36,23 @@ namespace UnityEngine
         /// <summary>Forgets every object, coroutine, input, preference and clock: a fresh start.</summary>
         public static void Reset()
         {
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroys.Clear();
-            Physics.contacts.Clear();
-            pendingScene = null; Scene = -1; QuitRequested = false;
+            Clear();
+            Scene = -1; QuitRequested = false;
             fixedTime = 0; frame = 0; Time.time = 0; Time.deltaTime = 0;
             Input.Reset(); PlayerPrefs.DeleteAll();
         }
 
-        public static void LoadScene(int index)
+        private static void Clear()
         {
-            pendingScene = null;
             foreach (var g in objects.ToArray()) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroys.Clear();
             Physics.contacts.Clear();
+            pendingScene = null;
+        }
+
+        public static void LoadScene(int index)
+        {
+            Clear();
             Scene = index;
             loading = new List<MonoBehaviour>();
             sceneBuilders[index]();
