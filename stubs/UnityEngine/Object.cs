@@ -56,7 +56,6 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool InScene => !destroyed && !Root.prefab;
@@ -129,9 +128,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public void SendMessage(string method) => gameObject.SendMessage(method);
         public void SendMessage(string method, SendMessageOptions options) => gameObject.SendMessage(method, options);
-        public void SendMessage(string method, object value) => gameObject.SendMessage(method, value);
         public void SendMessage(string method, object value, SendMessageOptions options) => gameObject.SendMessage(method, value, options);
     }
 
