@@ -98,7 +98,7 @@ namespace UnityEngine
         private static float Wrap(float a) { a %= 360; if (a < 0) a += 360; return a >= 360 ? 0 : a; }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        internal static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
             Vector3 f = forward.normalized;
             if (f.sqrMagnitude < 1e-6f) return identity;
@@ -150,7 +150,6 @@ namespace UnityEngine
 
         public override bool Equals(object o) => o is Quaternion q && q.x == x && q.y == y && q.z == z && q.w == w;
         public override int GetHashCode() => (x, y, z, w).GetHashCode();
-        public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
     }
 
     public static class Mathf

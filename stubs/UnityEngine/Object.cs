@@ -20,10 +20,8 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         public static void Destroy(Object o) => Destroy(o, 0f);
         public static void Destroy(Object o, float t)
@@ -127,7 +125,6 @@ namespace UnityEngine
         public Component GetComponent(string type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public void SendMessage(string method, SendMessageOptions options) => gameObject.SendMessage(method, options);
         public void SendMessage(string method, object value, SendMessageOptions options) => gameObject.SendMessage(method, value, options);
     }
