@@ -29,10 +29,10 @@ public static class Scenes
         return g;
     }
 
-    private static GameObject Panel(string name, Transform parent, bool active = false)
+    private static GameObject Panel(string name, Transform parent)
     {
         var g = Make(name, parent);
-        g.SetActive(active);
+        g.SetActive(false);
         Panels.Add(g);
         return g;
     }
@@ -47,12 +47,7 @@ public static class Scenes
         return button;
     }
 
-    private static Text MakeText(string name, Transform parent, string text = "")
-    {
-        var t = Make(name, parent).AddComponent<Text>();
-        t.text = text;
-        return t;
-    }
+    private static Text MakeText(string name, Transform parent) => Make(name, parent).AddComponent<Text>();
 
     /// <summary>Fills the public fields of a script with the given values; a field the script lacks is passed over.</summary>
     private static void Fill(object script, params (string field, object value)[] values)
@@ -61,7 +56,8 @@ public static class Scenes
             script.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance)?.SetValue(script, value);
     }
 
-    private static Sprite[] Sprites(params string[] names) => names.Select(n => new Sprite(n)).ToArray();
+    /// <summary>An object's name from the script field that holds it: the field's name, capitalised.</summary>
+    private static string Capital(string field) => char.ToUpper(field[0]) + field.Substring(1);
     private static AudioClip[] Songs() => new[] { new AudioClip("Song1"), new AudioClip("Song2"), new AudioClip("Song3") };
 
     // ---------------------------------------------------------------- scene 0: the menu
@@ -92,12 +88,12 @@ public static class Scenes
         foreach (var (button, sprite) in new[] { ("singleShotRifleButton", "singleShotRifle"), ("semiRifleButton", "semiRifle"),
             ("musketoonButton", "musketoonGun"), ("doubleBarrelButton", "doubleBarrel"),
             ("trueShotSniperButton", "trueShotSniper"), ("quickShotSniperButton", "quickShotSniper") })
-            Fill(armoryButtons, (button, MakeButton(char.ToUpper(button[0]) + button.Substring(1), armory.transform, clickSound: true)),
+            Fill(armoryButtons, (button, MakeButton(Capital(button), armory.transform, clickSound: true)),
                 (sprite, new Sprite(sprite)), (sprite + "Pressed", new Sprite(sprite + "Pressed")));
 
         var tips = menu.AddComponent<WeaponToolTips>();
         foreach (var tip in new[] { "singleShot", "semiAuto", "musketoon", "doulbeBarrel", "trueShot", "quickShot" })
-            Fill(tips, (tip, Panel(char.ToUpper(tip[0]) + tip.Substring(1) + "Tip", canvas)));
+            Fill(tips, (tip, Panel(Capital(tip) + "Tip", canvas)));
 
         var music = Make("Music");
         music.AddComponent<AudioSource>();
@@ -205,7 +201,7 @@ public static class Scenes
             ("levelText", MakeText("LevelText", wavesBox.transform)), ("waveText", MakeText("WaveText", wavesBox.transform)));
         foreach (var box in new[] { "missionLoseBox", "wavesLoseBox", "winBox", "missionsFinishedBox", "rifleChallengesFinishedBox",
             "musketoonChallengesFinishedBox", "sniperChallengesFinishedBox", "redWins", "blueWins" })
-            Fill(tracker, (box, Panel(char.ToUpper(box[0]) + box.Substring(1), canvas)));
+            Fill(tracker, (box, Panel(Capital(box), canvas)));
         Fill(tutorial, ("playButton", playButton), ("defenseButton", defenseToggle), ("riflemanButton", rifleButton),
             ("cannonButton", cannonButton), ("sniperButton", sniperButton), ("musketoonButton", musketoonButton),
             ("medicButton", medicButton), ("longBlockButton", longButton), ("halfBlockButton", halfButton),
@@ -214,7 +210,7 @@ public static class Scenes
         Fill(slide, ("topGroup", top), ("rightGroup", right), ("leftGroup", left));
         var unitTips = Make("UnitTooltips", canvas).AddComponent<UnitTooltips>();
         foreach (var tip in new[] { "riflemanTooltip", "cannonTooltip", "sniperTooltip", "musketoonTooltip", "medicTooltip", "offenseTooltip" })
-            Fill(unitTips, (tip, Panel(char.ToUpper(tip[0]) + tip.Substring(1), canvas)));
+            Fill(unitTips, (tip, Panel(Capital(tip), canvas)));
     }
 
     private static GameObject Prefab(GameObject g) => Engine.MarkPrefab(g);
