@@ -81,7 +81,7 @@ public class BattleRuleTests : HostTest
         Place(2, 0, -40);
         Do("send GameManager PlayBattle", "wait 0.1");
         foreach (var blue in Pieces("RifleManBlue")) blue.SendMessage("dealDamage", 100f);
-        Assert.Equal("Wave: 2", Named("WaveText").GetComponent<Text>().text);
+        Assert.Equal("Wave: 2", Text("WaveText"));
         Do("wait 0.6");
         Assert.Equal(22, Pieces("RifleManBlue").Count(b => b.tag == "BlueTeam"));
         Assert.Equal(2, GameModeLoader.wave);

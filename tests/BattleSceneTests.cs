@@ -7,9 +7,6 @@ using Xunit;
 /// <summary>Jobs 22 to 27: saving and loading, the in-game menu, challenge locks, the tutorial, tooltips and the camera.</summary>
 public class BattleSceneTests : HostTest
 {
-    private static string Text(string name) => Named(name).GetComponent<Text>().text;
-    private static string Sprite(string button) => Named(button).GetComponent<Button>().image.sprite.name;
-    private static bool Locked(string button) => !Named(button).GetComponent<Button>().interactable;
     private static readonly string[] UnitButtons = { "RifleManButton", "CannonButton", "SniperButton", "MusketoonButton", "MedicButton" };
 
     [Fact]

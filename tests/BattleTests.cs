@@ -175,9 +175,9 @@ public class BattleTests : HostTest
         Assert.True(Shown("WinBox"));
         Assert.Equal((2, true), (GameModeLoader.wave, GameModeLoader.loadTemp));
         Do("send GameManager PlayModeButtonManager.Next", "wait 0.1");
-        Assert.Equal("Level: 2", Named("LevelText").GetComponent<Text>().text);
-        Assert.Equal("3700", Named("UnitMoney").GetComponent<Text>().text);
-        Assert.Equal("1000", Named("BlockMoney").GetComponent<Text>().text);
+        Assert.Equal("Level: 2", Text("LevelText"));
+        Assert.Equal("3700", Text("UnitMoney"));
+        Assert.Equal("1000", Text("BlockMoney"));
     }
 
     [Fact]

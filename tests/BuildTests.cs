@@ -13,7 +13,6 @@ public class BuildTests : HostTest
     }
 
     private static Buttons Game => Named("GameManager").GetComponent<Buttons>();
-    private static string Text(string name) => Named(name).GetComponent<Text>().text;
 
     [Fact]
     public void PlacedPiecesStandOnTheGroundSnappedAndPaidFor()
@@ -129,9 +128,9 @@ public class BuildTests : HostTest
     {
         Place(0, 0, -10);
         Do("send GameManager changeSide", "wait 0.02");
-        Assert.Equal("BlueSide", Named("SideSwitch").GetComponent<Button>().image.sprite.name);
+        Assert.Equal("BlueSide", Sprite("SideSwitch"));
         Do("send GameManager stanceToggle");
-        Assert.Equal("DefenseOn", Named("DefenseToggle").GetComponent<Button>().image.sprite.name);
+        Assert.Equal("DefenseOn", Sprite("DefenseToggle"));
         Place(2, 0, 12);
         Assert.Equal("950", Text("UnitMoney"));
         var sniper = Pieces("SniperBlue").Single();

@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>Jobs 1 to 7: the menu scene.</summary>
 public class MenuTests : HostTest
 {
-    private static string Sprite(string button) => Named(button).GetComponent<Button>().image.sprite.name;
-    private static bool Locked(string button) => !Named(button).GetComponent<Button>().interactable;
 
     [Fact]
     public void EachPanelShowsAloneAndHidesTheOthers()
@@ -42,8 +40,8 @@ public class MenuTests : HostTest
         Do("send MainMenu LoadMission 99", "wait 0.1");
         Assert.Equal((99, 1), (GameModeLoader.mission, GameModeLoader.wave));
         Assert.True(Shown("WavesBox"));
-        Assert.Equal("4500", Named("UnitMoney").GetComponent<Text>().text);
-        Assert.Equal("600", Named("BlockMoney").GetComponent<Text>().text);
+        Assert.Equal("4500", Text("UnitMoney"));
+        Assert.Equal("600", Text("BlockMoney"));
 
         Engine.LoadScene(0);
         Do("send MainMenu Quit");

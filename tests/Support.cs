@@ -65,4 +65,7 @@ public abstract class HostTest : EngineTest
     protected static GameObject[] Pieces(string prefab) => Engine.SceneObjects.Where(g => g.name == prefab + "(Clone)").ToArray();
     protected static GameObject Named(string name) => Engine.SceneObjects.First(g => g.name == name);
     protected static bool Shown(string name) => Named(name).activeInHierarchy;
+    protected static string Text(string name) => Named(name).GetComponent<UnityEngine.UI.Text>().text;
+    protected static string Sprite(string button) => Named(button).GetComponent<UnityEngine.UI.Button>().image.sprite.name;
+    protected static bool Locked(string button) => !Named(button).GetComponent<UnityEngine.UI.Button>().interactable;
 }
