@@ -169,7 +169,8 @@ namespace UnityEngine
         private static System.Random rng = new System.Random();
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-        public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
+        /// <summary>Both ends included.</summary>
+        public static float Range(float min, float max) => min + (float)(rng.Next() / (double)(int.MaxValue - 1)) * (max - min);
     }
 
     public struct Color
