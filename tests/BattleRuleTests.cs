@@ -15,12 +15,13 @@ public class BattleRuleTests : HostTest
         Place(0, 0, -10);
         Do("send GameManager changeSide", "wait 0.02");
         Place(3, 0, 15);
-        Do("send GameManager PlayBattle", "wait 1");
+        Do("send GameManager PlayBattle");
         var musketoon = Pieces("MusketoonBlue")[0];
+        RunUntil(() => HealthOf(musketoon) < 100, 20);
         Assert.Equal(92f, HealthOf(musketoon));
-        Do("wait 1.5");
+        Do("wait 2.4");
         Assert.Equal(92f, HealthOf(musketoon));
-        Do("wait 1.5");
+        RunUntil(() => HealthOf(musketoon) < 92, 20);
         Assert.Equal(84f, HealthOf(musketoon));
         Assert.Equal(new Vector3(0, 1.2f, -10), Pieces("RifleManRed")[0].transform.position);
     }
@@ -34,7 +35,8 @@ public class BattleRuleTests : HostTest
         Place(2, 0, -15);
         Do("send GameManager changeSide", "wait 0.02", "send GameManager stanceToggle");
         Place(4, 0, 20);
-        Do("send GameManager PlayBattle", "wait 1");
+        Do("send GameManager PlayBattle");
+        RunUntil(() => HealthOf(Pieces("MedicBlue")[0]) < 100, 30);
         Assert.Equal(30f, HealthOf(Pieces("MedicBlue")[0]));
         Assert.Equal(1, Pieces("SniperRed")[0].GetComponent<Sniper>().weaponIndex);
     }

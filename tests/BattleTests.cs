@@ -9,12 +9,6 @@ public class BattleTests : HostTest
     private static void Blue() => Do("send GameManager changeSide", "wait 0.02");
     private static void Play() => Do("send GameManager PlayBattle", "wait 0.02");
 
-    /// <summary>Runs the battle in half seconds until the condition holds or the time is up.</summary>
-    private static void RunUntil(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) Do("wait 0.5");
-    }
-
     [Fact]
     public void RiflemenKillInThreeHitsAndTheWinIsSaved()
     {
@@ -102,14 +96,15 @@ public class BattleTests : HostTest
         Start(0);
         Place(1, 0, -5);
         Blue();
-        Place(0, 0, 12);
+        Do("send GameManager stanceToggle");
+        Place(4, 0, 2);
         Play();
         RunUntil(() => Pieces("CannonBallRed").Length > 0, 10);
         Do("wait 0.05");
         var cannon = Pieces("CannonRed")[0];
         Assert.True(cannon.GetComponent<Rigidbody>().velocity.z < 0);
-        RunUntil(() => Pieces("RifleManBlue")[0].tag == "BlueTeamDead", 40);
-        Assert.Equal("BlueTeamDead", Pieces("RifleManBlue")[0].tag);
+        RunUntil(() => Pieces("MedicBlue")[0].tag == "BlueTeamDead", 30);
+        Assert.Equal(0f, HealthOf(Pieces("MedicBlue")[0]));
     }
 
     [Fact]

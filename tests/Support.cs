@@ -40,6 +40,12 @@ public abstract class HostTest : EngineTest
 
     protected static float HealthOf(GameObject piece) => piece.GetComponent<Health>().health;
 
+    /// <summary>Runs the game in half seconds until the condition holds or the time is up.</summary>
+    protected static void RunUntil(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.5f) Do("wait 0.5");
+    }
+
     /// <summary>Runs host commands; none of them may report an error.</summary>
     protected static void Do(params string[] lines)
     {
