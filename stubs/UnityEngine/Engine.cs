@@ -201,7 +201,7 @@ namespace UnityEngine
             var stubs = typeof(Engine).Assembly;
             for (var t = from.GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || t.Assembly == stubs) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly)
+                    if ((f.IsPublic || t.Assembly == stubs) && !Attribute.IsDefined(f, typeof(NonSerializedAttribute)) && !f.IsInitOnly)
                         f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
