@@ -12,7 +12,7 @@ namespace UnityEngine
         private const float HalfFov = 30f * Mathf.Deg2Rad;
 
         /// <summary>The enabled camera on an active scene object tagged MainCamera.</summary>
-        public static Camera main => Engine.objects.Where(g => g.tag == "MainCamera" && g.InScene && g.activeInHierarchy)
+        public static Camera main => Engine.ActiveObjects.Where(g => g.tag == "MainCamera")
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 
         private Vector3 ViewDirection(Vector3 screen)

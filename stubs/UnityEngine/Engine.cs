@@ -27,6 +27,8 @@ namespace UnityEngine
         public static int Scene { get; private set; } = -1;
         public static bool QuitRequested { get; internal set; }
         public static IEnumerable<GameObject> SceneObjects => objects.Where(g => g.InScene).ToArray();
+        /// <summary>Scene objects that are active: what finds, physics and the camera see.</summary>
+        internal static IEnumerable<GameObject> ActiveObjects => objects.Where(g => g.InScene && g.activeInHierarchy);
 
         public static void RegisterScene(int index, Action builder) => sceneBuilders[index] = builder;
 

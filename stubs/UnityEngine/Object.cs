@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -108,9 +107,9 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) =>
-            Engine.objects.FirstOrDefault(g => g.name == name && g.InScene && g.activeInHierarchy);
+            Engine.ActiveObjects.FirstOrDefault(g => g.name == name);
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.objects.Where(g => g.tag == tag && g.InScene && g.activeInHierarchy).ToArray();
+            Engine.ActiveObjects.Where(g => g.tag == tag).ToArray();
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -155,9 +155,8 @@ namespace UnityEngine
         private const int DefaultLayers = ~(1 << 2);
         internal static readonly List<(Collider, Collider)> contacts = new List<(Collider, Collider)>();
 
-        private static IEnumerable<Collider> Solid(int mask) =>
-            Engine.objects.Where(g => g.InScene && g.activeInHierarchy && (mask & (1 << g.layer)) != 0)
-                .SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled && !c.isTrigger);
+        private static IEnumerable<Collider> Enabled() => Engine.ActiveObjects.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled);
+        private static IEnumerable<Collider> Solid(int mask) => Enabled().Where(c => !c.isTrigger && (mask & (1 << c.gameObject.layer)) != 0);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) =>
             Raycast(origin, direction, out hit, maxDistance, DefaultLayers);
@@ -198,7 +197,7 @@ namespace UnityEngine
         /// <summary>One step: forces, drag and velocity move the bodies, then contacts send their messages.</summary>
         internal static void Simulate(float dt)
         {
-            foreach (var body in Engine.objects.Where(g => g.InScene && g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
+            foreach (var body in Engine.ActiveObjects.SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
             {
                 if (body.isKinematic) { body.force = Vector3.zero; continue; }
                 body.velocity += body.force / body.mass * dt;
@@ -206,8 +205,7 @@ namespace UnityEngine
                 body.velocity *= Mathf.Clamp(1 - body.drag * dt, 0, 1);
                 body.transform.position += body.velocity * dt;
             }
-            var live = Engine.objects.Where(g => g.InScene && g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>())
-                .Where(c => c.enabled).Select(c => (c, body: c.attachedRigidbody, box: c.WorldBox())).ToArray();
+            var live = Enabled().Select(c => (c, body: c.attachedRigidbody, box: c.WorldBox())).ToArray();
             var bounds = live.Select(e => new Vector3(e.box.Extent(Vector3.right), e.box.Extent(Vector3.up), e.box.Extent(Vector3.forward))).ToArray();
             var now = new List<(Collider, Collider)>();
             for (int i = 0; i < live.Length; i++)
