@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -72,8 +73,14 @@ public static class Host
         if (int.TryParse(value, out int i)) return i;
         if (float.TryParse(value, out float f)) return f;
         if (bool.TryParse(value, out bool b)) return b;
-        return value;
+        return (object)GameObject.Find(value) ?? value;
     }
+
+    /// <summary>A script's field of any visibility: what the screen shows of it.</summary>
+    private static object Field(object script, string name) =>
+        script.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(script);
+
+    private static string At(Vector3 p) => $"({p.x:0.##}, {p.y:0.##}, {p.z:0.##})";
 
     /// <summary>What a player would see: the scene, texts, panels, buttons, pieces, money, music and saved settings.</summary>
     public static string Show()
@@ -81,21 +88,31 @@ public static class Host
         var s = new StringBuilder();
         s.Append($"scene {Engine.Scene}, mission {GameModeLoader.mission}, wave {GameModeLoader.wave}\n");
         var objects = Engine.SceneObjects.Where(g => g.activeInHierarchy).ToArray();
+        if (Camera.main is Camera camera)
+            s.Append($"camera at {At(camera.transform.position)} heading {camera.transform.eulerAngles.y:0.#}\n");
         foreach (var text in objects.Select(g => g.GetComponent<Text>()).Where(t => t != null))
             s.Append($"text {text.name}: {text.text}\n");
         foreach (var panel in objects.Where(Scenes.Panels.Contains))
-            s.Append($"panel {panel.name}\n");
+            s.Append($"panel {panel.name} at ({panel.transform.position.x:0.##}, {panel.transform.position.y:0.##})\n");
         foreach (var button in objects.Select(g => g.GetComponent<Button>()).Where(b => b != null))
-            s.Append($"button {button.name}: {button.image.sprite?.name}{(button.interactable ? "" : " (locked)")}\n");
+            s.Append($"button {button.name}: {button.image.sprite?.name}{(button.interactable ? "" : " (locked)")}" +
+                     $"{(button.GetComponent<AudioSource>()?.lastOneShot is AudioClip clip ? ", played " + clip.name : "")}\n");
+        var buttons = objects.Select(g => g.GetComponent<Buttons>()).FirstOrDefault(b => b != null);
+        var carried = buttons != null && Field(buttons, "unitBeingPlaced") is true ? Field(buttons, "unitClone") as GameObject : null;
         foreach (var piece in objects.Where(g => g.transform.parent == null && g.GetComponent<Health>() != null))
         {
             var health = piece.GetComponent<Health>();
             var stance = piece.GetComponents<MonoBehaviour>().Select(m => m.GetType().GetField("defenceStance")?.GetValue(m)).FirstOrDefault(v => v != null);
-            var p = piece.transform.position;
-            s.Append($"piece {piece.name} {piece.tag} at ({p.x:0.##}, {p.y:0.##}, {p.z:0.##}) heading {piece.transform.eulerAngles.y:0.#} " +
-                     $"health {health.health:0.#}{(stance is true ? " defending" : "")}\n");
+            s.Append($"piece {piece.name} {piece.tag} at {At(piece.transform.position)} heading {piece.transform.eulerAngles.y:0.#} " +
+                     $"health {health.health:0.#}{(stance is true ? " defending" : "")}{(piece == carried ? " carried" : "")}" +
+                     $"{(piece.GetComponent<Block>() != null ? " material " + piece.GetComponent<Renderer>().material.name : "")}\n");
         }
-        var buttons = objects.Select(g => g.GetComponent<Buttons>()).FirstOrDefault(b => b != null);
+        foreach (var ruler in objects.Select(g => g.GetComponent<RulerControl>()).Where(r => r != null))
+            s.Append($"ruler {ruler.name} at {At(ruler.transform.position)}, lit " +
+                     $"{ruler.rulers.Count(r => r.GetComponent<Renderer>().material == r.GetComponent<Highliter>().highlightMat)} of {ruler.rulers.Length}\n");
+        foreach (var tutorial in objects.Select(g => g.GetComponent<TutorialManager>()).Where(t => t != null))
+            if (Field(tutorial, "clone") is GameObject block && objects.Contains(block))
+                s.Append($"block {block.name} at {At(block.transform.position)}\n");
         if (buttons != null)
             s.Append($"money red: units {buttons.unitMoney[0]}, blocks {buttons.blockMoney[0]}; blue: units {buttons.unitMoney[1]}, blocks {buttons.blockMoney[1]}\n");
         foreach (var source in objects.Where(g => g.GetComponent<MusicManager>() != null || g.GetComponent<PlayModeButtonManager>() != null)
