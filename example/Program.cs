@@ -102,7 +102,7 @@ public static class Host
         foreach (var piece in objects.Where(g => g.transform.parent == null && g.GetComponent<Health>() != null))
         {
             var health = piece.GetComponent<Health>();
-            var stance = piece.GetComponents<MonoBehaviour>().Select(m => m.GetType().GetField("defenceStance")?.GetValue(m)).FirstOrDefault(v => v != null);
+            var stance = piece.GetComponents<MonoBehaviour>().Select(m => Field(m, "defenceStance")).FirstOrDefault(v => v != null);
             s.Append($"piece {piece.name} {piece.tag} at {At(piece.transform.position)} heading {piece.transform.eulerAngles.y:0.#} " +
                      $"health {health.health:0.#}{(stance is true ? " defending" : "")}{(piece == carried ? " carried" : "")}" +
                      $"{(piece.GetComponent<Block>() != null ? " material " + piece.GetComponent<Renderer>().material.name : "")}\n");
