@@ -29,8 +29,8 @@ public class BattleRuleTests : HostTest
     [Fact]
     public void TheSecondWeaponBringsItsOwnDamage()
     {
-        Load(0);
         PlayerPrefs.SetInt("SniperWeapon", 1);
+        Load(0);
         Do("send MainMenu FreeBuildMode 1", "wait 0.1");
         Place(2, 0, -15);
         Do("send GameManager changeSide", "wait 0.02", "send GameManager stanceToggle");

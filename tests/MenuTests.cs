@@ -51,14 +51,14 @@ public class MenuTests : HostTest
     [Fact]
     public void MissionButtonsOpenUpToTheLastMissionWon()
     {
-        Load(0);
         PlayerPrefs.SetInt("MissionComplete", 3);
+        Load(0);
         Do("wait 0.1");
         Assert.Equal(new[] { false, false, false, false, true, true, true, true, true, false },
             Enumerable.Range(1, 10).Select(i => Locked("Mission" + i)));
 
-        Load(0);
         PlayerPrefs.SetInt("MissionComplete", 9);
+        Load(0);
         Do("wait 0.1");
         Assert.All(Enumerable.Range(1, 10), i => Assert.False(Locked("Mission" + i)));
     }
@@ -66,9 +66,9 @@ public class MenuTests : HostTest
     [Fact]
     public void ChallengeButtonsFollowEachWeaponsProgress()
     {
-        Load(0);
         PlayerPrefs.SetInt("RifleManChallenge", 1);
         PlayerPrefs.SetInt("SniperChallenge", 3);
+        Load(0);
         Do("wait 0.1");
         Assert.Equal(("rifleChallenge1Finished", false, true), (Sprite("rifleChallenge1"), Locked("rifleChallenge2"), Locked("rifleChallenge3")));
         Assert.Equal(("musketoonChallenge1", true, true), (Sprite("musketoonChallenge1"), Locked("musketoonChallenge2"), Locked("musketoonChallenge3")));
@@ -80,9 +80,9 @@ public class MenuTests : HostTest
     [Fact]
     public void ArmoryRestoresSavesAndHandsTheWeaponToPlacedUnits()
     {
-        Load(0);
         PlayerPrefs.SetInt("MusketoonWeapon", 1);
         PlayerPrefs.SetInt("RifleManChallenge", 3);
+        Load(0);
         Do("wait 0.1");
         Assert.Equal(("musketoonGun", "doubleBarrelPressed"), (Sprite("MusketoonButton"), Sprite("DoubleBarrelButton")));
         Assert.Equal(1, GameModeLoader.musketoonWeapon);
@@ -122,16 +122,16 @@ public class MenuTests : HostTest
     public void MusicPlaysUnlessTurnedOffAndButtonsClick()
     {
         Load(0);
+        var button = Named("FreeBuildButton");
+        button.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Click", button.GetComponent<AudioSource>().lastOneShot.name);
         Do("wait 0.1");
         var music = Named("Music").GetComponent<AudioSource>();
         Assert.True(music.isPlaying);
         Assert.StartsWith("Song", music.clip.name);
-        var button = Named("FreeBuildButton");
-        button.GetComponent<Button>().onClick.Invoke();
-        Assert.Equal("Click", button.GetComponent<AudioSource>().lastOneShot.name);
 
-        Load(0);
         PlayerPrefs.SetInt("PlayMusic", 1);
+        Load(0);
         Do("wait 0.1");
         Assert.False(Named("Music").GetComponent<AudioSource>().isPlaying);
     }
