@@ -205,6 +205,7 @@ public class Buttons : MonoBehaviour
             defenseToggle.image.sprite = defenseOn;
         }
         //Clears the currently selected model from the unit cloner which is used to display the selected model, when placed
+        refundMovingUnit();
         Destroy(unitClone);
         unitClone = null;
         unitBeingPlaced = false;
@@ -223,6 +224,20 @@ public class Buttons : MonoBehaviour
         {
             defensiveStance = false;
             defenseToggle.image.sprite = defenseOff;
+        }
+    }
+
+    //A carried piece that a button removes is refunded, as the delete key does
+    private void refundMovingUnit()
+    {
+        if (movingUnit)
+        {
+            unitMoney[sideSelected] += unitIndex < 100 ? refundMoney : 0;
+            blockMoney[sideSelected] += unitIndex < 100 ? 0 : refundMoney;
+            refundMoney = 0;
+            movingUnit = false;
+            displayUnitMoney();
+            displayBlockMoney();
         }
     }
 
@@ -320,6 +335,7 @@ public class Buttons : MonoBehaviour
 	public void changeSide()
 	{
 		//Removes the unit being placed
+		refundMovingUnit();
 		Destroy(unitClone);
 		unitClone = null;
 		unitBeingPlaced = false;

@@ -140,6 +140,15 @@ public class BuildTests : HostTest
         Assert.Equal("900", Text("UnitMoney"));
         Place(4, 0, -12);
         Assert.False(Pieces("MedicRed").Single().GetComponent<Medic>().defenceStance);
+
+        // A carried piece that the side or stance button drops is refunded, and the next one is paid for.
+        Do(MouseAt(0, -12, 1.2f), "wait 0.02", "click", "wait 0.02", "send GameManager changeSide", "wait 0.02", "send GameManager changeSide", "wait 0.02");
+        Assert.Empty(Pieces("MedicRed"));
+        Assert.Equal("900", Text("UnitMoney"));
+        Do(MouseAt(0, -10, 1.2f), "wait 0.02", "click", "wait 0.02", "send GameManager stanceToggle", "wait 0.02");
+        Assert.Equal(("1000", 0), (Text("UnitMoney"), Pieces("RifleManRed").Length));
+        Place(0, 0, -10);
+        Assert.Equal("900", Text("UnitMoney"));
     }
 
     [Fact]
