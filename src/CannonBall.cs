@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Projectile that damages whatever lies within 3 units ahead along its flight. It keeps dealing
-/// damage every frame while it moves faster than 10 units/s.
+/// Projectile that damages the enemy units and blocks within 3 units ahead along its flight. It
+/// keeps dealing damage every frame while it moves faster than 10 units/s.
 /// </summary>
 public class CannonBall : MonoBehaviour
 {
@@ -22,7 +22,7 @@ public class CannonBall : MonoBehaviour
         {
             enemyTeam = "RedTeam";
         }
-        enemyLayer = 1 << LayerMask.NameToLayer(enemyTeam);
+        enemyLayer = 1 << LayerMask.NameToLayer(enemyTeam) | 1 << LayerMask.NameToLayer(enemyTeam + "Blocks");
     }
 
     // Update is called once per frame
@@ -37,7 +37,7 @@ public class CannonBall : MonoBehaviour
             RaycastHit hitInfo;
             // The sphere cast looks ahead rather than using collisions, so one ball can damage the
             // same object on several frames.
-            if (Physics.SphereCast(transform.position, ballRadius, GetComponent<Rigidbody>().velocity.normalized, out hitInfo, 3))
+            if (Physics.SphereCast(transform.position, ballRadius, GetComponent<Rigidbody>().velocity.normalized, out hitInfo, 3, enemyLayer))
             {
                 hitInfo.transform.SendMessage("dealDamage", damage, SendMessageOptions.DontRequireReceiver);
             }

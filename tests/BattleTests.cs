@@ -95,9 +95,10 @@ public class BattleTests : HostTest
     {
         Start(0);
         Place(1, 0, -5);
+        Place(102, 0, -0.2f);
         Blue();
         Do("send GameManager stanceToggle");
-        Place(4, 0, 2);
+        Place(4, 0, 6);
         Play();
         RunUntil(() => Pieces("CannonBallRed").Length > 0, 10);
         Do("wait 0.05");
@@ -105,6 +106,7 @@ public class BattleTests : HostTest
         Assert.True(cannon.GetComponent<Rigidbody>().velocity.z < 0);
         RunUntil(() => Pieces("MedicBlue")[0].tag == "BlueTeamDead", 30);
         Assert.Equal(0f, HealthOf(Pieces("MedicBlue")[0]));
+        Assert.Equal(300f, HealthOf(Pieces("QuarterBlockRed")[0]));
     }
 
     [Fact]
