@@ -259,9 +259,8 @@ public class Cannon : MonoBehaviour
         // Movement resets every frame and is only re-enabled once the heading is within 5° and the
         // target is out of range.
         isMoving = false;
-        // Raw Euler differences do not wrap, so headings near 0°/360° (e.g. 359° vs 1°) count as
-        // misaligned.
-        if (Mathf.Abs(transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5)
+        // The difference wraps, so headings near 0°/360° (e.g. 359° vs 1°) count as aligned.
+        if (Mathf.Abs(Mathf.DeltaAngle(transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5)
         {
             if (targetSet == 1 || targetSet == 2)
             {

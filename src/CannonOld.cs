@@ -131,7 +131,7 @@ public class CannonOld : MonoBehaviour
         // independently.
         cannonBore.transform.rotation = Quaternion.Euler(new Vector3(cannonBore.transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, transform.rotation.eulerAngles.z));
 
-        if (Mathf.Abs(transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5)
+        if (Mathf.Abs(Mathf.DeltaAngle(transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5)
         {
             distance = (targetEnemy.transform.position - this.transform.position).magnitude;
             if (distance > attackRange)

@@ -233,9 +233,9 @@ public class Medic : MonoBehaviour
 
         isMoving = false;
         // The unit only decides to move once its heading is within 5 degrees of the target; until
-        // then isMoving stays false, so it turns in place. The raw euler difference ignores
-        // wrap-around, so 359 and 1 degrees don't count as aligned.
-        if (Mathf.Abs(transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5.0f)
+        // then isMoving stays false, so it turns in place. The difference wraps, so 359 and 1
+        // degrees count as aligned.
+        if (Mathf.Abs(Mathf.DeltaAngle(transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5.0f)
         {
             // Changes distance from squared, as FindTarget left it, to true metres.
             distance = (targetAlly.transform.position - transform.position).magnitude;

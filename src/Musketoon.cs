@@ -299,8 +299,8 @@ public class Musketoon : MonoBehaviour
 
         isMoving = false;
 
-        // Same 5-degree heading check as the medic, with the same wrap-around limit near 0/360.
-        if (Mathf.Abs(transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5.0f)
+        // Same 5-degree heading check as the medic, wrapping at 0/360 in the same way.
+        if (Mathf.Abs(Mathf.DeltaAngle(transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5.0f)
         {
 
             distance = (targetEnemy.transform.position - transform.position).magnitude;

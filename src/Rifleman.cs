@@ -340,7 +340,7 @@ public class Rifleman : MonoBehaviour
         // the target.
         isMoving = false;
         // if unit is looking towards target
-        if (Mathf.Abs(transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5)
+        if (Mathf.Abs(Mathf.DeltaAngle(transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5)
         {
             distance = (targetEnemy.transform.position - transform.position).magnitude;
             if (targetSet == 1 || targetSet == 2)

@@ -44,9 +44,8 @@ public partial class RiflemanBak : MonoBehaviour {
 
 		isMoving = false;
 		
-		// Range and firing are only checked once facing is within 5 degrees; comparing raw euler
-		// angles means targets near the 0/360 wrap may take longer to pass.
-		if (Mathf.Abs (transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5f) {
+		// Range and firing are only checked once facing is within 5 degrees, wrapping at 0/360.
+		if (Mathf.Abs (Mathf.DeltaAngle (transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5f) {
 			distance = (targetEnemy.transform.position - transform.position).magnitude;
 			if (targetSet == 1 || targetSet == 2) {
 				if (distance > attackRange) {

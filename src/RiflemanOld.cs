@@ -237,7 +237,7 @@ public class RiflemanOld : MonoBehaviour {
 		isMoving = false;
 		// Range checks and shots wait until facing is within 5 degrees, so the unit turns before
 		// it walks.
-		if (Mathf.Abs (transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5f) {
+		if (Mathf.Abs (Mathf.DeltaAngle (transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5f) {
 
 			distance = (targetEnemy.transform.position - transform.position).magnitude;
 			if (targetSet == 1 || targetSet == 2) { //if infantry target or block target

@@ -286,7 +286,7 @@ public class Sniper : MonoBehaviour {
 		transform.rotation = Quaternion.RotateTowards(transform.rotation, targetRotation, rotationSpeed * Time.deltaTime);
 		// The unit stands still until it faces within 5 degrees of the target.
 		isMoving = false;
-		if (Mathf.Abs(transform.rotation.eulerAngles.y - targetRotation.eulerAngles.y) < 5f)
+		if (Mathf.Abs(Mathf.DeltaAngle(transform.rotation.eulerAngles.y, targetRotation.eulerAngles.y)) < 5f)
 		{
 			distance = (targetEnemy.transform.position - transform.position).magnitude;
 			if (targetSet == 1 || targetSet == 2)

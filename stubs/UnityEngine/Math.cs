@@ -162,6 +162,7 @@ namespace UnityEngine
         public static float Asin(float f) => (float)Math.Asin(f);
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        public static float DeltaAngle(float current, float target) => ((target - current) % 360 + 540) % 360 - 180;
     }
 
     public static class Random
