@@ -349,12 +349,12 @@ public class SaveAndLoad : MonoBehaviour {
 
 	/// <summary>
 	/// Adds objects on top of what is already in the scene; it does not remove existing units. A
-	/// missing file or a malformed line throws and leaves the reader open.
+	/// missing file or a malformed line throws; the reader is closed all the same.
 	/// </summary>
 	private void LoadLevel(string name){
 
         
-		var sr = new System.IO.StreamReader(Application.dataPath + "/Missions/" + name + ".txt");
+		using var sr = new System.IO.StreamReader(Application.dataPath + "/Missions/" + name + ".txt");
 		string readLine;
         bool red = true;
 
@@ -413,8 +413,7 @@ public class SaveAndLoad : MonoBehaviour {
                 int index = int.Parse(list[9]);
                 GameObject unit = null;
 
-                // An unrecognised tag such as "0" leaves unit null, and the Rigidbody access below
-                // then throws.
+                // An unrecognised tag such as "0" leaves unit null, and that line is skipped.
                 if (list[0] == "Rifleman")
                 {
                     if (red)
@@ -480,6 +479,8 @@ public class SaveAndLoad : MonoBehaviour {
                     else
                         unit = Instantiate(quarterBlockBlue, pos, rotation);
                 }
+                if (unit == null)
+                    continue;
 
                 // Loaded objects get gravity and colliders switched on here, since a prefab may
                 // have them off while it is being placed.

@@ -17,11 +17,13 @@ public class BattleSceneTests : HostTest
         Do("key P", "wait 0.05");
         var saved = File.ReadAllLines(Path.Combine(Application.dataPath, "Missions", "test.txt"));
         Assert.Equal(new[] { "Red Team", "Unit Money", "900", "Block Money", "1000", "Rifleman#0#1.2#-10#0#0#0#1#False#0" }, saved);
+        // A line with the tag written for an unknown object is passed over, and the lines after it load.
+        File.WriteAllLines(Path.Combine(Application.dataPath, "Missions", "test.txt"), saved.Append("0#4#1.2#-10#0#0#0#1#False#0").Append("Rifleman#-4#1.2#-10#0#0#0#1#False#0"));
         Do("key L", "wait 0.05");
-        Assert.Equal(2, Pieces("RifleManRed").Length);
+        Assert.Equal(3, Pieces("RifleManRed").Length);
 
         Do("send GameManager PlayBattle", "wait 0.1", "send GameManager Retry", "wait 0.1");
-        Assert.Equal(2, Pieces("RifleManRed").Length);
+        Assert.Equal(3, Pieces("RifleManRed").Length);
         Assert.Equal("900", Text("UnitMoney"));
         Assert.False(GameModeLoader.loadTemp);
     }
