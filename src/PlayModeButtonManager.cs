@@ -249,8 +249,8 @@ public class PlayModeButtonManager : MonoBehaviour {
 	
 	public void ToggleFullScreen()
 	{
-		// Always switches to windowed 960x540, since res is fixed at 3.
-		fullScreen = false;
+		// Switches between full screen and windowed, at 960x540 since res is fixed at 3.
+		fullScreen = !fullScreen;
 		int res = 3;
 		if (res == 0)
 		{

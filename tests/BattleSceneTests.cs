@@ -53,6 +53,8 @@ public class BattleSceneTests : HostTest
         Assert.Equal((1280, 720, true), (Screen.width, Screen.height, Screen.fullScreen));
         Do("send GameManager ToggleFullScreen");
         Assert.Equal((960, 540, false), (Screen.width, Screen.height, Screen.fullScreen));
+        Do("send GameManager ToggleFullScreen");
+        Assert.True(Screen.fullScreen);
 
         Do("send GameManager PlayModeButtonManager.Next", "wait 0.05");
         Assert.Equal(4, GameModeLoader.mission);
