@@ -7,7 +7,7 @@ public class Server : MonoBehaviour {
 	void Start () {
 		// Overwrites the mission file on every start, then uploads it, so the upload always
 		// carries this one line.
-		StreamWriter writer = new StreamWriter ("C:\\Users\\Player\\Documents\\Game\\Missions\\server.txt");
+		StreamWriter writer = new StreamWriter (Application.dataPath + "/Missions/server.txt");
 		writer.WriteLine ("Red Team");
 		writer.Close ();
 		StartCoroutine (Upload ());
@@ -21,9 +21,9 @@ public class Server : MonoBehaviour {
 	IEnumerator Upload()
 	{
 		print ("hello");
-		WWW file = new WWW ("C:\\Users\\Player\\Documents\\Game\\Missions\\server.txt");
+		WWW file = new WWW ("file://" + Application.dataPath + "/Missions/server.txt");
 		yield return  file;
-		if (file != null) {
+		if (file.error == null) {
 			print ("Good");
 		} 
 		else 
@@ -31,7 +31,7 @@ public class Server : MonoBehaviour {
 			print ("NULL");
 		}
 		// Reads the whole file into memory; it is posted as a multipart field named "file".
-		FileStream stream = File.OpenRead ("C:\\Users\\Player\\Documents\\Game\\Missions\\server.txt");
+		FileStream stream = File.OpenRead (Application.dataPath + "/Missions/server.txt");
 		byte[] fileByte = new byte[stream.Length];
 		stream.Read (fileByte, 0, fileByte.Length);
 		stream.Close ();

@@ -11,7 +11,7 @@ public class UploadTests : EngineTest, IDisposable
 {
     private static readonly int Port = FreePort();
     private readonly string folder = Directory.CreateTempSubdirectory("upload").FullName;
-    private readonly string workingDirectory = Directory.GetCurrentDirectory();
+    private readonly string dataPath = Application.dataPath;
     private readonly StringWriter output = new StringWriter();
     private readonly TextWriter stdout = Console.Out;
 
@@ -19,14 +19,15 @@ public class UploadTests : EngineTest, IDisposable
 
     public UploadTests()
     {
-        Directory.SetCurrentDirectory(folder);
+        Directory.CreateDirectory(Path.Combine(folder, "Missions"));
+        Application.dataPath = folder;
         Console.SetOut(output);
     }
 
     public void Dispose()
     {
         Console.SetOut(stdout);
-        Directory.SetCurrentDirectory(workingDirectory);
+        Application.dataPath = dataPath;
     }
 
     private static int FreePort()
@@ -60,6 +61,7 @@ public class UploadTests : EngineTest, IDisposable
         {
             Assert.Equal("hello\nGood\nFinished Uploading Screenshot\n", Upload());
             Assert.Equal("Red Team\n", File.ReadAllText(Path.Combine(uploads, "server.txt")));
+            Assert.Equal("Red Team\n", File.ReadAllText(Path.Combine(folder, "Missions", "server.txt")));
         }
         finally { server.StopAsync().Wait(); }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the game engine: not the engine itself. WWW fetches a URL with HttpClient (which honours the
-// standard http_proxy setting) or reads a plain path from disk; a coroutine that yields it waits until it is done.
+// standard http_proxy setting) or reads a file URL or plain path from disk; a coroutine that yields it waits until it is done.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -23,7 +23,7 @@ namespace UnityEngine
             {
                 if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || uri.IsFile)
                 {
-                    File.ReadAllBytes(url);
+                    File.ReadAllBytes(uri?.LocalPath ?? url);
                     return;
                 }
                 using var response = form == null ? await client.GetAsync(uri) : await client.PostAsync(uri, form.content);
