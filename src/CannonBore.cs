@@ -17,8 +17,7 @@ public class CannonBore : MonoBehaviour {
 	}
 
     /// <summary>
-    /// The bore snaps to 335° around z whatever angle is passed in, so the clamped angle goes
-    /// unused.
+    /// The bore turns around z toward the clamped angle, pivotSpeed degrees a second.
     /// </summary>
     void tiltBore(float angle)
     {
@@ -33,7 +32,7 @@ public class CannonBore : MonoBehaviour {
         {
             angle = (360 - maxAngle);
         }
-        targetAngle = Quaternion.Euler(0, 0, 335);
+        targetAngle = Quaternion.Euler(0, 0, angle);
         transform.rotation = Quaternion.RotateTowards(transform.rotation, targetAngle, pivotSpeed * Time.deltaTime);
     }
 }

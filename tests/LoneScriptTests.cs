@@ -56,9 +56,11 @@ public class LoneScriptTests : EngineTest
         Engine.Step(0.1f);
         bore.SendMessage("tiltBore", 40f);
         Assert.Equal(1.5f, Quaternion.Angle(Quaternion.identity, bore.transform.rotation), 2);
-        Assert.Equal(358.5f, bore.transform.eulerAngles.z, 2);
+        Assert.Equal(1.5f, bore.transform.eulerAngles.z, 2);
         for (int i = 0; i < 30; i++) bore.SendMessage("tiltBore", 40f);
-        Assert.Equal(335f, bore.transform.eulerAngles.z, 2);
+        Assert.Equal(15f, bore.transform.eulerAngles.z, 2);
+        for (int i = 0; i < 30; i++) bore.SendMessage("tiltBore", 300f);
+        Assert.Equal(345f, bore.transform.eulerAngles.z, 2);
     }
 
     [Fact]
