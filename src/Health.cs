@@ -24,7 +24,7 @@ public class Health : MonoBehaviour {
     void dealDamage(float damage)
     {
         health -= damage;
-        if (health <= 0)
+        if (health <= 0 && alive)
         {
             alive = false;
             // Dead units are retagged so that tag-based scans skip them. Anything not tagged

@@ -302,6 +302,7 @@ public class RiflemanOld : MonoBehaviour {
 			gunTracePositions [0] = gunTip.transform.position;
 			// With no hit the tracer runs its full attackRange length along the shot.
 			gunTracePositions [1] = targetDirectionFromGun.normalized * attackRange + gunTracePositions [0];
+			distanceToHit = attackRange;
 			gunTracePositions [2] = targetDirectionFromGun;
 
 			RaycastHit hit;
