@@ -225,7 +225,7 @@ public class Cannon : MonoBehaviour
         // Example: g = 9.81 and d = 20 give asin(0.0545)/2 ≈ 1.56°. The asin argument exceeds 1
         // beyond about 367 units, giving NaN.
         float p = 0.5f * Mathf.Asin(Physics.gravity.magnitude * distance / (60 * 60));
-        p = p * 57.29578f;
+        p = p * Mathf.Rad2Deg;
         Vector3 tempDRef = targetEnemy.transform.position - barrel.transform.position;
         float asin;
         // The ratio is clamped to [-1, 1] so that asin never returns NaN. The added term raises or
@@ -242,7 +242,7 @@ public class Cannon : MonoBehaviour
         {
             asin = Mathf.Asin((tempDRef.y) / distance);
         }
-        asin *= 57.29578f;
+        asin *= Mathf.Rad2Deg;
         p += asin;
         // The barrel elevation is limited to ±15°.
         if (p > 15)

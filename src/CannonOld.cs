@@ -121,7 +121,7 @@ public class CannonOld : MonoBehaviour
         // Same low-angle ballistic formula with v = 60, applied as extra pitch on top of a direct
         // look rotation.
         float p = 0.5f * Mathf.Asin(Physics.gravity.magnitude * distance / (60 * 60));
-        p = p * 57.29578f;
+        p = p * Mathf.Rad2Deg;
         gunDir.Normalize();
         targetBarrel = Quaternion.LookRotation(gunDir);
         targetBarrel *= Quaternion.Euler(-p, 0f, 0f);

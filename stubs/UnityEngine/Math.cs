@@ -157,7 +157,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
         internal const float Deg2Rad = PI / 180f;
-        internal const float Rad2Deg = 180f / PI;
+        public const float Rad2Deg = 57.29578f;
         public static float Abs(float f) => Math.Abs(f);
         public static float Asin(float f) => (float)Math.Asin(f);
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
