@@ -69,7 +69,7 @@ public class Cannon : MonoBehaviour
             enemyTeamBlocks = "BlueTeamBlocks";
             enemyBase = GameObject.Find("BlueTeamBase");
         }
-        else if ((this.tag == "BlueTeam"))
+        else if (this.tag == "BlueTeam")
         {
             friendlyTeam = "BlueTeam";
             enemyTeam = "RedTeam";
@@ -232,7 +232,7 @@ public class Cannon : MonoBehaviour
         // lowers the barrel for height difference.
         if (tempDRef.y / distance < -1)
         {
-            asin = Mathf.PI / -2; ;
+            asin = Mathf.PI / -2;
         }
         else if (tempDRef.y / distance > 1)
         {

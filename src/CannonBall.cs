@@ -18,7 +18,7 @@ public class CannonBall : MonoBehaviour
         {
             enemyTeam = "BlueTeam";
         }
-        else if ((this.tag == "BlueTeam"))
+        else if (this.tag == "BlueTeam")
         {
             enemyTeam = "RedTeam";
         }

@@ -437,7 +437,7 @@ public class GameTracker : MonoBehaviour
 			}
 			foreach (GameObject unit in blueTeamUnitsAliveDeffensive)  //Puts team aliveDeffensive onto defence stance
 			{
-				unit.SendMessage("setStance", true, SendMessageOptions.DontRequireReceiver);;	
+				unit.SendMessage("setStance", true, SendMessageOptions.DontRequireReceiver);	
 			}
 			
 			StartCoroutine(DisplayBoxTimer (0.500f, team));
@@ -464,7 +464,7 @@ public class GameTracker : MonoBehaviour
 		}
 		foreach (GameObject unit in blueTeamUnitsAliveDeffensive)  
 		{
-			unit.SendMessage("setStance", true, SendMessageOptions.DontRequireReceiver);;	
+			unit.SendMessage("setStance", true, SendMessageOptions.DontRequireReceiver);	
 		}//Puts all remaining units onto defence stance
 		
 		StartCoroutine(DisplayBoxTimer (0.500f, "RedTeam"));

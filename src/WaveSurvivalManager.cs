@@ -52,11 +52,11 @@ public class WaveSurvivalManager : MonoBehaviour {
 
         // Each wave is two rows of 11 riflemen, 1.25 apart in x starting at -6.25 (last at 6.25),
         // in rows at z 21 and 22, all on offence with weapon 0.
-        for (int i = 0; i < (2); i++)
+        for (int i = 0; i < 2; i++)
         {
             spawn.z++;
             spawn.x = -6.25f;
-            for (int j = 0; j < (11); j++)
+            for (int j = 0; j < 11; j++)
             {
                 node = Instantiate(rifleMan, spawn, faceing);
                 node.SendMessage("setStance", false, SendMessageOptions.DontRequireReceiver);
