@@ -446,7 +446,7 @@ public class GameTracker : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Always reports "RedTeam", which DisplayBox treats as a loss outside endless mode.
+	/// Always reports "RedTeam", which DisplayBox treats as the player's win outside endless mode.
 	/// </summary>
 	public void waveEnded()  //Ends wave sruvival mode wave after red unit dies.
 	{
@@ -531,15 +531,15 @@ public class GameTracker : MonoBehaviour
 		} 
 		else
 		{
-			// Blue is the player's side: a blue result means the player won, anything else is a
-			// loss.
-			bool lose = true;
+			// Red is the player's side: a blue result means the player lost, anything else is a
+			// win.
+			bool playerWon = true;
 			if(team == "BlueTeam")
 			{
-				lose = false;
+				playerWon = false;
 			}
 			
-			if (lose == true)  
+			if (playerWon == true)  
 			{
 				int missionNumber = GameModeLoader.mission;
 				int prefs;
