@@ -242,129 +242,129 @@ public class GameTracker : MonoBehaviour
 		GameObject[] blueTeamObjects = GameObject.FindGameObjectsWithTag("BlueTeam");  //Finds all units of the specified tag
 		
 		/***Separates red team units into the correct list based on the unit himsef and his stance****/
-		foreach (GameObject team in redTeamObjects)
+		foreach (GameObject unit in redTeamObjects)
 		{			
-			if (team.name == "HalfBlockRed(Clone)" || team.name == "LongBlockRed(Clone)" || team.name == "QuarterBlockRed(Clone)")
+			if (unit.name == "HalfBlockRed(Clone)" || unit.name == "LongBlockRed(Clone)" || unit.name == "QuarterBlockRed(Clone)")
 			{
-				redTeamBlocksAlive.Add(team);
+				redTeamBlocksAlive.Add(unit);
 			} 
-			else if (team.name == "RifleManRed(Clone)")
+			else if (unit.name == "RifleManRed(Clone)")
 			{		
-				if (team.GetComponent<Rifleman>().defenceStance)
+				if (unit.GetComponent<Rifleman>().defenceStance)
 				{
-					redTeamUnitsAliveDeffensive.Add(team);
+					redTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					redTeamUnitsAliveOffensive.Add(team);
+					redTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "CannonRed(Clone)")
+			else if (unit.name == "CannonRed(Clone)")
 			{	
-				if (team.GetComponent<Cannon>().defenceStance)
+				if (unit.GetComponent<Cannon>().defenceStance)
 				{
-					redTeamUnitsAliveDeffensive.Add(team);
+					redTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					redTeamUnitsAliveOffensive.Add(team);
+					redTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "SniperRed(Clone)")
+			else if (unit.name == "SniperRed(Clone)")
 			{			
-				if (team.GetComponent<Sniper>().defenceStance)
+				if (unit.GetComponent<Sniper>().defenceStance)
 				{
-					redTeamUnitsAliveDeffensive.Add(team);
+					redTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					redTeamUnitsAliveOffensive.Add(team);
+					redTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "MusketoonRed(Clone)")
+			else if (unit.name == "MusketoonRed(Clone)")
 			{
-				if (team.GetComponent<Musketoon>().defenceStance)
+				if (unit.GetComponent<Musketoon>().defenceStance)
 				{
-					redTeamUnitsAliveDeffensive.Add(team);
+					redTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					redTeamUnitsAliveOffensive.Add(team);
+					redTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "MedicRed(Clone)")
+			else if (unit.name == "MedicRed(Clone)")
 			{
-				if (team.GetComponent<Medic>().defenceStance)
+				if (unit.GetComponent<Medic>().defenceStance)
 				{
-					redTeamUnitsAliveDeffensive.Add(team);
+					redTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					redTeamUnitsAliveOffensive.Add(team);
+					redTeamUnitsAliveOffensive.Add(unit);
 				}	
 			}	
 		}
 		
 		/***Separates blue team units into the correct list based on the unit himsef and his stance****/
-		foreach (GameObject team in blueTeamObjects)
+		foreach (GameObject unit in blueTeamObjects)
 		{	
-			if (team.name == "HalfBlockBlue(Clone)" || team.name == "LongBlockBlue(Clone)" || team.name == "QuarterBlockBlue(Clone)")
+			if (unit.name == "HalfBlockBlue(Clone)" || unit.name == "LongBlockBlue(Clone)" || unit.name == "QuarterBlockBlue(Clone)")
 			{
-				blueTeamBlocksAlive.Add(team);
+				blueTeamBlocksAlive.Add(unit);
 			} 
-			else if (team.name == "RifleManBlue(Clone)")
+			else if (unit.name == "RifleManBlue(Clone)")
 			{		
-				if (team.GetComponent<Rifleman>().defenceStance)
+				if (unit.GetComponent<Rifleman>().defenceStance)
 				{
-					blueTeamUnitsAliveDeffensive.Add(team);
+					blueTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					blueTeamUnitsAliveOffensive.Add(team);
+					blueTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "CannonBlue(Clone)")
+			else if (unit.name == "CannonBlue(Clone)")
 			{
-				if (team.GetComponent<Cannon>().defenceStance)
+				if (unit.GetComponent<Cannon>().defenceStance)
 				{
-					blueTeamUnitsAliveDeffensive.Add(team);
+					blueTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					blueTeamUnitsAliveOffensive.Add(team);
+					blueTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "SniperBlue(Clone)")
+			else if (unit.name == "SniperBlue(Clone)")
 			{
-				if (team.GetComponent<Sniper>().defenceStance)
+				if (unit.GetComponent<Sniper>().defenceStance)
 				{
-					blueTeamUnitsAliveDeffensive.Add(team);
+					blueTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					blueTeamUnitsAliveOffensive.Add(team);
+					blueTeamUnitsAliveOffensive.Add(unit);
 				}	
 			} 
-			else if (team.name == "MusketoonBlue(Clone)")
+			else if (unit.name == "MusketoonBlue(Clone)")
 			{
-				if (team.GetComponent<Musketoon>().defenceStance)
+				if (unit.GetComponent<Musketoon>().defenceStance)
 				{
-					blueTeamUnitsAliveDeffensive.Add(team);
+					blueTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					blueTeamUnitsAliveOffensive.Add(team);
+					blueTeamUnitsAliveOffensive.Add(unit);
 				}	
 			}
-			else if (team.name == "MedicBlue(Clone)")
+			else if (unit.name == "MedicBlue(Clone)")
 			{
-				if (team.GetComponent<Medic>().defenceStance)
+				if (unit.GetComponent<Medic>().defenceStance)
 				{
-					blueTeamUnitsAliveDeffensive.Add(team);
+					blueTeamUnitsAliveDeffensive.Add(unit);
 				}
 				else
 				{
-					blueTeamUnitsAliveOffensive.Add(team);
+					blueTeamUnitsAliveOffensive.Add(unit);
 				}	
 			}	
 		}
@@ -697,11 +697,11 @@ public class GameTracker : MonoBehaviour
 	{
 		GameObject[] blueTeamObjects = GameObject.FindGameObjectsWithTag("BlueTeam");  //Finds all units of the specified tag
 		
-		foreach (GameObject team in blueTeamObjects)
+		foreach (GameObject unit in blueTeamObjects)
 		{			
-			if (team.name == "RifleManBlue(Clone)")
+			if (unit.name == "RifleManBlue(Clone)")
 			{		
-				blueTeamUnitsAliveOffensive.Add(team);
+				blueTeamUnitsAliveOffensive.Add(unit);
 			}	
 		}
 		if (blueTeamUnitsAliveOffensive.Count > 0)
