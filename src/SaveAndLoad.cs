@@ -109,10 +109,10 @@ public class SaveAndLoad : MonoBehaviour {
 		
 		var sr = new System.IO.StreamWriter(Application.dataPath + "/Missions/" +  name + ".txt");
 
-        // red and weaponIndex are declared once outside the loops and never reset, so a block or a
-        // unit type without a weapon writes whatever the previous object left, and the first
+        // defence and weaponIndex are declared once outside the loops and never reset, so a block
+        // or a unit type without a weapon writes whatever the previous object left, and the first
         // object written uses true and 0.
-        bool red = true;
+        bool defence = true;
         int weaponIndex = 0;
 
         int unitMoney = buttonScript.unitMoney[0];
@@ -137,15 +137,14 @@ public class SaveAndLoad : MonoBehaviour {
                     tag = "Rifleman";
                     var rifleman = u.GetComponent("Rifleman") as Rifleman;
 
-                    // Despite its name, "red" stores the unit's defence stance, not its team; team
-                    // comes from which header the line sits under.
+                    // The team is not stored here; it comes from which header the line sits under.
                     if (rifleman.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
 
 
@@ -159,11 +158,11 @@ public class SaveAndLoad : MonoBehaviour {
                     var cannon = u.GetComponent("Cannon") as Cannon;
                     if (cannon.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
                 }
                 else if (u.transform.name == "SniperRed(Clone)")
@@ -173,11 +172,11 @@ public class SaveAndLoad : MonoBehaviour {
 
                     if (sniper.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
 
                     weaponIndex = sniper.weaponIndex;
@@ -188,11 +187,11 @@ public class SaveAndLoad : MonoBehaviour {
                     var musketoon = u.GetComponent("Musketoon") as Musketoon;
                     if (musketoon.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
 
                     weaponIndex = musketoon.weaponIndex;
@@ -203,11 +202,11 @@ public class SaveAndLoad : MonoBehaviour {
                     var medic = u.GetComponent("Medic") as Medic;
                     if (medic.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
                 }
                 else if (u.transform.name == "HalfBlockRed(Clone)")
@@ -227,7 +226,7 @@ public class SaveAndLoad : MonoBehaviour {
                 Quaternion rotation = u.transform.rotation;
                 // Field order is tag, position x y z, rotation x y z w, stance, weapon index;
                 // LoadLevel reads the fields at indexes 0 to 9 in this order.
-                sr.WriteLine(tag + "#" + pos.x  + "#" + pos.y + "#" + pos.z + "#" + rotation.x + "#" + rotation.y + "#" + rotation.z + "#" + rotation.w + "#" + red + "#" + weaponIndex);
+                sr.WriteLine(tag + "#" + pos.x  + "#" + pos.y + "#" + pos.z + "#" + rotation.x + "#" + rotation.y + "#" + rotation.z + "#" + rotation.w + "#" + defence + "#" + weaponIndex);
             }
         }
 
@@ -254,11 +253,11 @@ public class SaveAndLoad : MonoBehaviour {
 
                     if (rifleman.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
 
 
@@ -272,11 +271,11 @@ public class SaveAndLoad : MonoBehaviour {
                     var cannon = u.GetComponent("Cannon") as Cannon;
                     if (cannon.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
                 }
                 else if (u.transform.name == "SniperBlue(Clone)")
@@ -286,11 +285,11 @@ public class SaveAndLoad : MonoBehaviour {
 
                     if (sniper.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
 
                     weaponIndex = sniper.weaponIndex;
@@ -301,11 +300,11 @@ public class SaveAndLoad : MonoBehaviour {
                     var musketoon = u.GetComponent("Musketoon") as Musketoon;
                     if (musketoon.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
 
                     weaponIndex = musketoon.weaponIndex;
@@ -316,11 +315,11 @@ public class SaveAndLoad : MonoBehaviour {
                     var medic = u.GetComponent("Medic") as Medic;
                     if (medic.defenceStance)
                     {
-                        red = true;
+                        defence = true;
                     }
                     else
                     {
-                        red = false;
+                        defence = false;
                     }
                 }
                 else if (u.transform.name == "HalfBlockBlue(Clone)")
@@ -338,7 +337,7 @@ public class SaveAndLoad : MonoBehaviour {
 
                 Vector3 pos = u.transform.position;
                 Quaternion rotation = u.transform.rotation;
-                sr.WriteLine(tag + "#" + pos.x + "#" + pos.y + "#" + pos.z + "#" + rotation.x + "#" + rotation.y + "#" + rotation.z + "#" + rotation.w + "#" + red + "#" + weaponIndex);
+                sr.WriteLine(tag + "#" + pos.x + "#" + pos.y + "#" + pos.z + "#" + rotation.x + "#" + rotation.y + "#" + rotation.z + "#" + rotation.w + "#" + defence + "#" + weaponIndex);
             }
         }
 		
