@@ -397,25 +397,25 @@ public class Musketoon : MonoBehaviour
                 if (Physics.Raycast(gunTip.transform.position, shots[rayIndex], out hit, attackRange))
                 {
 
-                    string hitTag = hit.transform.name;
+                    string hitName = hit.transform.name;
                     float damageMod;
 
                     Quaternion targetRot = Quaternion.LookRotation(-shots[rayIndex]);
                     damageMod = 1.0f;
 
-                    if (hitTag == "RifleManRed(Clone)")
+                    if (hitName == "RifleManRed(Clone)")
                     {
                         redBlood.transform.position = hit.point;
                         redBlood.transform.rotation = targetRot;
                         redBlood.Play();
                     }
-                    else if (hitTag == "RifleManBlue(Clone)")
+                    else if (hitName == "RifleManBlue(Clone)")
                     {
                         blueBlood.transform.position = hit.point;
                         blueBlood.transform.rotation = targetRot;
                         blueBlood.Play();
                     }
-                    else if (hitTag == "CannonRed(Clone)" || hitTag == "CannonBlue(Clone)")
+                    else if (hitName == "CannonRed(Clone)" || hitName == "CannonBlue(Clone)")
                     {
                         spark.transform.position = hit.point;
                         spark.transform.rotation = targetRot;
@@ -424,19 +424,19 @@ public class Musketoon : MonoBehaviour
                         // damage: 40 × 0.2 = 8 per pellet at the default.
                         damageMod = 0.2f;
                     }
-                    else if (hitTag == "SniperRed(Clone)")
+                    else if (hitName == "SniperRed(Clone)")
                     {
                         redBlood.transform.position = hit.point;
                         redBlood.transform.rotation = targetRot;
                         redBlood.Play();
                     }
-                    else if (hitTag == "SniperBlue(Clone)")
+                    else if (hitName == "SniperBlue(Clone)")
                     {
                         blueBlood.transform.position = hit.point;
                         blueBlood.transform.rotation = targetRot;
                         blueBlood.Play();
                     }
-                    else if (hitTag == "MusketoonRed(Clone)" || hitTag == "MusketoonBlue(Clone)")
+                    else if (hitName == "MusketoonRed(Clone)" || hitName == "MusketoonBlue(Clone)")
                     {
                         spark.transform.position = hit.point;
                         spark.transform.rotation = targetRot;

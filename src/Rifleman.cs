@@ -435,13 +435,13 @@ public class Rifleman : MonoBehaviour
 
                 // Effect and damage are chosen by exact clone name. Names not listed, including
                 // riflemen and blocks, take the full multiplier of 1.
-                string hitIndex = hit.transform.name;
+                string hitName = hit.transform.name;
 
                 float damageMultiplier = 1.0f;
                 Quaternion bloodRotation = Quaternion.LookRotation(-(targetDirectionFromGun));
 
 
-                if (hitIndex == "RifleManRed(Clone)")
+                if (hitName == "RifleManRed(Clone)")
                 {
                     redBlood.transform.position = hit.point;
                     redBlood.transform.rotation = bloodRotation;
@@ -449,7 +449,7 @@ public class Rifleman : MonoBehaviour
 
 
                 }
-                else if (hitIndex == "RifleManBlue(Clone)")
+                else if (hitName == "RifleManBlue(Clone)")
                 {
 
                     blueBlood.transform.position = hit.point;
@@ -457,42 +457,42 @@ public class Rifleman : MonoBehaviour
                     blueBlood.Play();
 
                 }
-                else if(hitIndex == "CannonRed(Clone)" || hitIndex == "CannonBlue(Clone)")
+                else if(hitName == "CannonRed(Clone)" || hitName == "CannonBlue(Clone)")
                 {
                     spark.transform.position = hit.point;
                     spark.transform.rotation = bloodRotation;
                     spark.Play();
                     damageMultiplier = 0.8f; //0.8
                 }
-                else if(hitIndex == "SniperRed(Clone)")
+                else if(hitName == "SniperRed(Clone)")
                 {
                     redBlood.transform.position = hit.point;
                     redBlood.transform.rotation = bloodRotation;
                     redBlood.Play();
                     damageMultiplier = 0.9f; //0.9
                 }
-                else if(hitIndex == "SniperBlue(Clone)")
+                else if(hitName == "SniperBlue(Clone)")
                 {
                     blueBlood.transform.position = hit.point;
                     blueBlood.transform.rotation = bloodRotation;
                     blueBlood.Play();
                     damageMultiplier = 0.9f; //0.9
                 }
-                else if(hitIndex == "MusketoonRed(Clone)" || hitIndex == "MusketoonBlue(Clone)")
+                else if(hitName == "MusketoonRed(Clone)" || hitName == "MusketoonBlue(Clone)")
                 {
                     spark.transform.position = hit.point;
                     spark.transform.rotation = bloodRotation;
                     spark.Play();
                     damageMultiplier = 0.2f; //0.2
                 }
-                else if(hitIndex == "MedicRed(Clone)")
+                else if(hitName == "MedicRed(Clone)")
                 {
                     redBlood.transform.position = hit.point;
                     redBlood.transform.rotation = bloodRotation;
                     redBlood.Play();
                     damageMultiplier = 0.9f; //0.9
                 }
-                else if(hitIndex == "MedicBlue(Clone)")
+                else if(hitName == "MedicBlue(Clone)")
                 {
                     blueBlood.transform.position = hit.point;
                     blueBlood.transform.rotation = bloodRotation;

@@ -373,23 +373,23 @@ public class Sniper : MonoBehaviour {
 			{
 				gunTracePositions [1] = hit.point;
 
-				string recObj = hit.transform.name;
+				string hitName = hit.transform.name;
 				float damageMult;
 				Quaternion hitRotation = Quaternion.LookRotation (-targetDirectionFromGun);
 				damageMult = 1f;
-				if (recObj == "RifleManRed(Clone)")
+				if (hitName == "RifleManRed(Clone)")
 				{
 					redBlood.transform.position = hit.point;
 					redBlood.transform.rotation = hitRotation;
 					redBlood.Play ();
 				} 
-				else if (recObj == "RifleManBlue(Clone)")
+				else if (hitName == "RifleManBlue(Clone)")
 				{
 					blueBlood.transform.position = hit.point;
 					blueBlood.transform.rotation = hitRotation;
 					blueBlood.Play ();
 				}
-				else if (recObj == "CannonRed(Clone)" || recObj == "CannonBlue(Clone)")
+				else if (hitName == "CannonRed(Clone)" || hitName == "CannonBlue(Clone)")
 				{
 					spark.transform.position = hit.point;
 					spark.transform.rotation = hitRotation;
@@ -397,19 +397,19 @@ public class Sniper : MonoBehaviour {
 					// With baseDamage 100, cannons take 20.
 					damageMult = 0.2f;
 				}
-				else if (recObj == "SniperRed(Clone)")
+				else if (hitName == "SniperRed(Clone)")
 				{
 					redBlood.transform.position = hit.point;
 					redBlood.transform.rotation = hitRotation;
 					redBlood.Play ();
 				} 
-				else if (recObj == "SniperBlue(Clone)")
+				else if (hitName == "SniperBlue(Clone)")
 				{
 					blueBlood.transform.position = hit.point;
 					blueBlood.transform.rotation = hitRotation;
 					blueBlood.Play ();
 				}
-				else if (recObj == "MusketoonRed(Clone)" || recObj == "MusketoonBlue(Clone)")
+				else if (hitName == "MusketoonRed(Clone)" || hitName == "MusketoonBlue(Clone)")
 				{
 					spark.transform.position = hit.point;
 					spark.transform.rotation = hitRotation;
