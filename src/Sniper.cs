@@ -340,9 +340,8 @@ public class Sniper : MonoBehaviour {
 	void shoot()
 	{
 		targetDirectionFromGun = targetEnemy.transform.position - gunTip.transform.position;
-		float getClose = Vector3.Dot (targetDirectionFromGun.normalized, gunTip.transform.forward.normalized);
 		// Dot above 0.95 means the target lies within about 18 degrees of the barrel.
-		if (getClose > 0.95f)
+		if (Vector3.Dot (targetDirectionFromGun.normalized, gunTip.transform.forward.normalized) > 0.95f)
 		{
 			if (targetSet == 1)
 			{
