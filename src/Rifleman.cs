@@ -301,7 +301,7 @@ public class Rifleman : MonoBehaviour
     void FindTarget()
     {
         distance = Mathf.Infinity;
-        Collider traceTarget = null;
+        Collider nearestTarget = null;
 
         foreach (Collider tC in enemies)
         {
@@ -310,14 +310,14 @@ public class Rifleman : MonoBehaviour
             float curDistance = diff.sqrMagnitude;          // distance to enemy iterator
             if (curDistance < distance)
             {
-                traceTarget = tC;
+                nearestTarget = tC;
                 distance = curDistance;
             }
         }
 
-        if (traceTarget != null)
+        if (nearestTarget != null)
         {
-            targetEnemy = traceTarget.gameObject;
+            targetEnemy = nearestTarget.gameObject;
             targetSet = 1;
             isTargetAlive = true;
 
