@@ -24,34 +24,34 @@ public class ArmoryButtons : MonoBehaviour {
 
 	void Start ( ) {
 		// Resets
-        int RifleSelection = PlayerPrefs.GetInt("RifleManWeapon");
+        int weaponSelection = PlayerPrefs.GetInt("RifleManWeapon");
         // Calling the setters here both restores the saved choice into GameModeLoader and redraws
         // the pressed sprites.
-        SetRifle(RifleSelection);
-        RifleSelection = PlayerPrefs.GetInt("MusketoonWeapon");
-        SetMusketoonGun(RifleSelection);
-        RifleSelection = PlayerPrefs.GetInt("SniperWeapon");
-        SetSniperRifle(RifleSelection);
+        SetRifle(weaponSelection);
+        weaponSelection = PlayerPrefs.GetInt("MusketoonWeapon");
+        SetMusketoonGun(weaponSelection);
+        weaponSelection = PlayerPrefs.GetInt("SniperWeapon");
+        SetSniperRifle(weaponSelection);
 
         // Challenge detection
-        int rifleChallenge = PlayerPrefs.GetInt("RifleManChallenge");
+        int challengeProgress = PlayerPrefs.GetInt("RifleManChallenge");
         // The second weapon of each type unlocks only when all three challenges of that type are
         // done, a saved value of exactly 3.
-        if (rifleChallenge != 3)
+        if (challengeProgress != 3)
         {
             semiRifleButton.interactable = false;
             // Turning off raycastTarget as well keeps the locked button from catching hover events
             // such as tooltips.
             semiRifleButton.image.raycastTarget = false;
         }
-        rifleChallenge = PlayerPrefs.GetInt("MusketoonChallenge");
-        if (rifleChallenge != 3)
+        challengeProgress = PlayerPrefs.GetInt("MusketoonChallenge");
+        if (challengeProgress != 3)
         {
             doubleBarrelButton.interactable = false;
             doubleBarrelButton.image.raycastTarget = false;
         }
-        rifleChallenge = PlayerPrefs.GetInt("SniperChallenge");
-        if (rifleChallenge != 3)
+        challengeProgress = PlayerPrefs.GetInt("SniperChallenge");
+        if (challengeProgress != 3)
         {
             quickShotSniperButton.interactable = false;
             quickShotSniperButton.image.raycastTarget = false;

@@ -26,54 +26,54 @@ public class ChallengeButtons : MonoBehaviour {
 	// Disables buttons and updates sprites accordingly
 	void  Start (  ){
         // The saved value counts finished challenge parts from 0 to 3; a missing key reads as 0.
-        int rifleChallenge = PlayerPrefs.GetInt("RifleManChallenge");
+        int challengeProgress = PlayerPrefs.GetInt("RifleManChallenge");
 
         // With none finished only the first challenge is playable.
-        if (rifleChallenge == 0)
+        if (challengeProgress == 0)
         {
             rifleChallenge2.interactable = false;
             rifleChallenge2.image.raycastTarget = false;
             rifleChallenge3.interactable = false;
             rifleChallenge3.image.raycastTarget = false;
         }
-        else if (rifleChallenge == 1)
+        else if (challengeProgress == 1)
         {
             rifleChallenge1.image.sprite = rifleChallenge1Finished;
             rifleChallenge3.interactable = false;
             rifleChallenge3.image.raycastTarget = false;
         }
-        else if (rifleChallenge == 2)
+        else if (challengeProgress == 2)
         {
             rifleChallenge1.image.sprite = rifleChallenge1Finished;
             rifleChallenge2.image.sprite = rifleChallenge2Finished;
         }
-        else if (rifleChallenge == 3)
+        else if (challengeProgress == 3)
         {
             rifleChallenge1.image.sprite = rifleChallenge1Finished;
             rifleChallenge2.image.sprite = rifleChallenge2Finished;
             rifleChallenge3.image.sprite = rifleChallenge3Finished;
         }
         // Musketoon progress follows the same 0 to 3 rule as the rifle.
-        rifleChallenge = PlayerPrefs.GetInt("MusketoonChallenge");
-        if (rifleChallenge == 0)
+        challengeProgress = PlayerPrefs.GetInt("MusketoonChallenge");
+        if (challengeProgress == 0)
         {
             musketoonChallenge2.interactable = false;
             musketoonChallenge2.image.raycastTarget = false;
             musketoonChallenge3.interactable = false;
             musketoonChallenge3.image.raycastTarget = false;
         }
-        else if (rifleChallenge == 1)
+        else if (challengeProgress == 1)
         {
             musketoonChallenge1.image.sprite = musketoonChallenge1Finished;
             musketoonChallenge3.interactable = false;
             musketoonChallenge3.image.raycastTarget = false;
         }
-        else if (rifleChallenge == 2)
+        else if (challengeProgress == 2)
         {
             musketoonChallenge1.image.sprite = musketoonChallenge1Finished;
             musketoonChallenge2.image.sprite = musketoonChallenge2Finished;
         }
-        else if (rifleChallenge == 3)
+        else if (challengeProgress == 3)
         {
             musketoonChallenge1.image.sprite = musketoonChallenge1Finished;
             musketoonChallenge2.image.sprite = musketoonChallenge2Finished;
@@ -81,26 +81,26 @@ public class ChallengeButtons : MonoBehaviour {
         }
 
         // Sniper progress follows the same 0 to 3 rule as the rifle.
-        rifleChallenge = PlayerPrefs.GetInt("SniperChallenge");
-        if (rifleChallenge == 0)
+        challengeProgress = PlayerPrefs.GetInt("SniperChallenge");
+        if (challengeProgress == 0)
         {
             sniperChallenge2.interactable = false;
             sniperChallenge2.image.raycastTarget = false;
             sniperChallenge3.interactable = false;
             sniperChallenge3.image.raycastTarget = false;
         }
-        else if (rifleChallenge == 1)
+        else if (challengeProgress == 1)
         {
             sniperChallenge1.image.sprite = sniperChallenge1Finished;
             sniperChallenge3.interactable = false;
             sniperChallenge3.image.raycastTarget = false;
         }
-        else if (rifleChallenge == 2)
+        else if (challengeProgress == 2)
         {
             sniperChallenge1.image.sprite = sniperChallenge1Finished;
             sniperChallenge2.image.sprite = sniperChallenge2Finished;
         }
-        else if (rifleChallenge == 3)
+        else if (challengeProgress == 3)
         {
             sniperChallenge1.image.sprite = sniperChallenge1Finished;
             sniperChallenge2.image.sprite = sniperChallenge2Finished;
