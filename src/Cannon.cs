@@ -55,7 +55,7 @@ public class Cannon : MonoBehaviour
     private List<GameObject> attackingEnemies = new List<GameObject>();
     private GameObject gameManager;
     public bool defenceStance = false;
-    private HingeJoint lhs, rhs;
+    private HingeJoint leftHinge, rightHinge;
     private bool weaponReloaded = true;
     public AudioClip cannonShotSound;
     private AudioSource aSource;
@@ -81,8 +81,8 @@ public class Cannon : MonoBehaviour
         enemyLayer = 1 << LayerMask.NameToLayer(enemyTeam);
         enemyBlockLayer = 1 << LayerMask.NameToLayer(enemyTeamBlocks);
         rigB = this.gameObject.GetComponent<Rigidbody>();
-        lhs = LeftWheel.GetComponentInChildren<HingeJoint>();
-        rhs = RightWheel.GetComponentInChildren<HingeJoint>();
+        leftHinge = LeftWheel.GetComponentInChildren<HingeJoint>();
+        rightHinge = RightWheel.GetComponentInChildren<HingeJoint>();
 
         RaycastHit hit;
         // A cannon standing on a block within 8 units below starts in defence stance and never
@@ -226,21 +226,21 @@ public class Cannon : MonoBehaviour
         // beyond about 367 units, giving NaN.
         float p = 0.5f * Mathf.Asin(Physics.gravity.magnitude * distance / (60 * 60));
         p = p * Mathf.Rad2Deg;
-        Vector3 tempDRef = targetEnemy.transform.position - barrel.transform.position;
+        Vector3 barrelToTarget = targetEnemy.transform.position - barrel.transform.position;
         float asin;
         // The ratio is clamped to [-1, 1] so that asin never returns NaN. The added term raises or
         // lowers the barrel for height difference.
-        if (tempDRef.y / distance < -1)
+        if (barrelToTarget.y / distance < -1)
         {
             asin = Mathf.PI / -2;
         }
-        else if (tempDRef.y / distance > 1)
+        else if (barrelToTarget.y / distance > 1)
         {
             asin = Mathf.PI / 2;
         }
         else
         {
-            asin = Mathf.Asin((tempDRef.y) / distance);
+            asin = Mathf.Asin(barrelToTarget.y / distance);
         }
         asin *= Mathf.Rad2Deg;
         p += asin;
@@ -354,10 +354,10 @@ public class Cannon : MonoBehaviour
         // Parts are unparented and made physical before the root is destroyed, so the wreck falls
         // apart. Lowering the wheel joint limits lets the wheels break off.
         Rigidbody[] temp = gameObject.GetComponentsInChildren<Rigidbody>();
-        rhs.breakForce = 8000;
-        rhs.breakTorque = 8000;
-        lhs.breakForce = 8000;
-        lhs.breakTorque = 8000;
+        rightHinge.breakForce = 8000;
+        rightHinge.breakTorque = 8000;
+        leftHinge.breakForce = 8000;
+        leftHinge.breakTorque = 8000;
         foreach (Rigidbody tempRG in temp)
         {
             tempRG.isKinematic = false;
