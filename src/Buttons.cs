@@ -549,9 +549,9 @@ public class Buttons : MonoBehaviour
                     //Cannon requires a special collider check due to there being seperate parent controllers for both the wheels and cannon models that have separate colliders, and colliding includes the ground by default.
 					if (unitIndex == 1)
 					{
-						foreach (Collider i in unitClone.GetComponents<Collider>())
+						foreach (Collider col in unitClone.GetComponents<Collider>())
 						{
-							i.enabled = false;
+							col.enabled = false;
 						}
 						GameObject left = unitClone.transform.Find("LCol").gameObject;
 						GameObject right = unitClone.transform.Find("RCol").gameObject;
@@ -1005,9 +1005,9 @@ public class Buttons : MonoBehaviour
         unitClone.GetComponent<Rigidbody>().isKinematic = false;
         if (unitIndex == 1)
         {
-			foreach (Collider i in unitClone.GetComponents<Collider>())
+			foreach (Collider col in unitClone.GetComponents<Collider>())
 			{
-				i.enabled = true;
+				col.enabled = true;
 			}
             GameObject left = unitClone.transform.Find("LCol").gameObject;
             GameObject right = unitClone.transform.Find("RCol").gameObject;
