@@ -227,7 +227,7 @@ public class Buttons : MonoBehaviour
         }
     }
 
-    //A carried piece that a button removes is refunded, as the delete key does
+    //A carried piece that the delete key or a button removes is refunded
     private void refundMovingUnit()
     {
         if (movingUnit)
@@ -858,7 +858,6 @@ public class Buttons : MonoBehaviour
             {
                 unitBeingPlaced = false;
                 buttonToggled = false;
-                movingUnit = false;
                 if (unitClone != null)
                 {
                     Destroy(unitClone);
@@ -868,19 +867,9 @@ public class Buttons : MonoBehaviour
                     }
                     aSource.PlayOneShot(unitSold);
                 }
-                //It then refunds the money from the unit itself variable
-                if (unitIndex < 100)
-                {
-                    unitMoney[sideSelected] += refundMoney;
-                    displayUnitMoney();
-                }
-                else
-                {
-                    blockMoney[sideSelected] += refundMoney;
-                    displayBlockMoney();
-                }
-                //The refund set to 0 and the rotations reset to original rotations as with escape
-                refundMoney = 0;
+                //It then refunds the money from the unit itself variable, sets the refund to 0 and ends the move
+                refundMovingUnit();
+                //The rotations are reset to original rotations as with escape
                 if (sideSelected == 0)
                 {
                     lastBlockRot = new Quaternion(0, 0, 0, 0);
